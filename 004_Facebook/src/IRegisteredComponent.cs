@@ -1,0 +1,9 @@
+using System;
+
+public interface IRegisteredComponent
+{
+	/// <summary>
+	/// Returns a type rather than an instance.
+	/// </summary>
+	System.Type GetRegisteredComponentBaseClassType();
+}

@@ -1,0 +1,117 @@
+using GaldaTec.UI.Hal2;
+using GaldaTec.RulesEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
+
+/// <summary>
+/// Shows the peeked event card and offers to bury or leave it.
+/// </summary>
+public class LeaveBuryDialog : AbstractModalDialog
+{
+	[SerializeField]
+    private Image characterPortraitImage;
+	[SerializeField]
+    private RectTransform widgetParent;
+    [SerializeField]
+    private GameObject emergencyCardPrefab;
+    [SerializeField]
+    private GameObject memorandumCardPrefab;
+    [SerializeField]
+    private GameObject incidentCardPrefab;
+
+	protected override void OnCreate(GameState state, int myTeam, int currentTeam, bool online)
+    {
+		// find out who is active
+		Row currentPlayerInfo = state.state["game"].First().Get<Row>("currentPlayer");
+		string policeId = (string)currentPlayerInfo.Get<Row>("police").Get<Text>("id");
+		characterPortraitImage.sprite = UI.Instance.Assets.GetCharacterCard(policeId).portraitSprite;
+		
+		// setup event display
+		UnityGameState gameState = UI.Instance.GameState;
+		Database data = gameState.CurrentState.staticData.data;
+		// peekCard is an index into the static eventCards table.
+		int peekCard = (int)(float)state.state["game"].First().Get<Number>("peekCard");
+		Row cardInfo = data["eventCards"].Where("index", peekCard).First();
+		GameObject newCardObject = InstantiateEventCard(cardInfo);
+		RectTransform cardObject = newCardObject.transform as RectTransform;
+		// A null card from an unknown special tag makes this line throw.
+		AnchorObject(cardObject, widgetParent);
+
+		// open the dialog
+		Vector2 position = UI.Instance.GameplayScreen.GetPlayerPortraitPosition(policeId);
+		Open(position);
+	}
+
+	protected override void OnProcessEvent(string[] tokens, GameState endState, int myTeam, int currentTeam, bool online)
+	{
+		switch (tokens[0])
+		{
+			// The dialog closes only on a phase change, not on the choice itself.
+			case "PHASE":
+				UI.Instance.GameplayScreen.ModalDialogHandler.DismissCurrentDialog();
+				break;
+		}
+	}
+
+	public void OnLeftButtonClicked()
+	{
+		OnButtonClick("BURY_EVENT");
+	}
+
+	public void OnRightButtonClicked()
+	{
+		OnButtonClick("LEAVE_EVENT");
+	}
+
+	/// <summary>
+	/// Special cards are split into memo and incident by tag; anything else is built as an
+	/// emergency card.
+	/// </summary>
+	private GameObject InstantiateEventCard(Row cardInfo)
+	{
+		GameObject obj = null;
+		string type = (string)cardInfo.Get<Text>("type");
+		if (type == "special")
+		{
+			Text special = cardInfo.Get<Text>("special");
+			if (UI.Instance.Assets.CardIsMemo((string)special))
+			{
+				obj = GameObject.Instantiate(memorandumCardPrefab);
+				EventCardMemorandumWidget widget = obj.GetComponent<EventCardMemorandumWidget>();
+				widget.SetInfo(cardInfo);
+			}
+			else if (UI.Instance.Assets.CardIsIncident((string)special))
+			{
+				obj = GameObject.Instantiate(incidentCardPrefab);
+				EventCardIncidentWidget widget = obj.GetComponent<EventCardIncidentWidget>();
+				widget.SetInfo(cardInfo);
+			}
+			else
+			{
+				Debug.LogWarning("could not create event card");
+			}
+		}
+		else
+		{
+			obj = GameObject.Instantiate(emergencyCardPrefab);
+			EventCardEmergencyWidget widget = obj.GetComponent<EventCardEmergencyWidget>();
+			widget.SetInfo(UI.Instance.GameState.CurrentState, cardInfo, false);
+		}
+		return obj;
+	}
+
+	/// <summary>
+	/// Pins the card's top centre to the top centre of the slot.
+	/// </summary>
+	private void AnchorObject(RectTransform child, RectTransform parent)
+    {
+        //position the object
+        child.pivot = new Vector2(0.5f, 1f);
+        child.anchorMin = new Vector2(0.5f, 1f);
+        child.anchorMax = new Vector2(0.5f, 1f);
+        child.SetParent(parent, false);
+        child.anchoredPosition = Vector2.zero;
+    }
+}

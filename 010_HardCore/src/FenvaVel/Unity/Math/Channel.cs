@@ -1,0 +1,17 @@
+using System;
+
+namespace FenvaVel.Unity.Math
+{
+    /// <summary>
+    /// A channel.
+    /// </summary>
+    [Channels]
+    [Flags()]
+    public enum Channel : int
+    {
+        /// <summary>
+        /// The path.
+        /// </summary>
+        Path = 1
+    }
+}

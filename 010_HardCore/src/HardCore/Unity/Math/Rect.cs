@@ -1,0 +1,38 @@
+using System;
+using UnityEngine;
+
+namespace HardCore.Unity.Math
+{
+	public static class Rect
+	{
+		/// <summary>
+		/// Each corner combines the XMax and YMax bits; a clear bit means the min side on that
+		/// axis.
+		/// </summary>
+		[Flags]
+		public enum Corner
+		{
+			xMin_yMin = 0,
+			xMin_yMax = YMax,
+			xMax_yMax = XMax | YMax,
+			xMax_yMin = XMax,
+		}
+		public const int XMax = 1 << 0;
+		public const int YMax = 1 << 1;
+		
+		public enum OutOfBounds { Disallow, Allow }
+		
+		
+		/// <summary>
+		/// The unit square from (0,0) to (1,1), used as the default rect for flipping.
+		/// </summary>
+		private static UnityEngine.Rect sIdentity = new UnityEngine.Rect(0f, 0f, 1f, 1f);
+		public static UnityEngine.Rect Identity { get { return sIdentity; } }
+		
+		public static UnityEngine.Rect FromBoundsXY(UnityEngine.Bounds bounds)
+		{
+			// Same as Bounds.BoundsXYRect: y arguments swapped, giving a negative height.
+			return UnityEngine.Rect.MinMaxRect(bounds.min.x, bounds.max.y, bounds.max.x, bounds.min.y);
+		}
+	}
+}
