@@ -22,6 +22,8 @@ namespace HardCore {
       Always,
       Low,
       High,
+      Verbose,
+      Error = Always,
       /// <summary>
       /// Default shares the value of Low, so it is the same threshold.
       /// </summary>

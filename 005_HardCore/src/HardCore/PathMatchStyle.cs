@@ -1,0 +1,13 @@
+namespace HardCore
+{
+    /// <summary>
+    /// How PathName.PathMatch compares a path with a root.
+    /// </summary>
+    public enum PathMatchStyle
+    {
+        RootStartsBelow,
+        RootStartsAt,
+        RootStartsAtWithMeta,
+        AnySubstring
+    }
+}
