@@ -277,6 +277,13 @@ namespace HardCore {
       sErrorStream(string.Format("{0} :: {1} -> {2}", sLogPrefix(), getExternalCallingMethod(), str()));
     }
 
+    // Formats the message, sends it to the error stream and returns it (e.g. for an exception).
+    public static string Error(string format, params object[] args) {
+      string str = string.Format(format, args);
+      Error(str);
+      return str;
+    }
+
     public static void Assert(bool value, string str) {
       Assert(value, () => str);
     }

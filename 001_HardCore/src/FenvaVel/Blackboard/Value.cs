@@ -1,7 +1,7 @@
 using System;
-using FenvaVel.Blackboard.Internal;
+using HardCore.Blackboard.Internal;
 
-namespace FenvaVel.Blackboard
+namespace HardCore.Blackboard
 {
 	/// <summary>
 	/// Base class for a Blackboard Value

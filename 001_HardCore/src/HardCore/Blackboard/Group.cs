@@ -42,6 +42,11 @@ namespace HardCore.Blackboard
 		public static implicit operator Value( Group<V> group ) { return group.g; }
 
 		/// <summary>
+		/// A null group converts to null.
+		/// </summary>
+		public static implicit operator Group<V>( Group group ) { return (object) group != null ? new Group<V>( group ) : null; }
+
+		/// <summary>
 		/// A null group converts to an empty list rather than null.
 		/// </summary>
 		public static implicit operator List<V>( Group<V> group )

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace FenvaVel.Blackboard.Internal
+namespace HardCore.Blackboard.Internal
 {
+	// Array means System.Array here, not HardCore.Blackboard.Array.
+	using Array = System.Array;
+
 	/// <summary>
 	/// Internal class used to manage a mutable String for character-level operations
 	/// </summary>
