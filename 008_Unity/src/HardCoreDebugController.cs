@@ -1,4 +1,4 @@
-using HardCore.Unity.Types;
+using static HardCore.Unity.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;

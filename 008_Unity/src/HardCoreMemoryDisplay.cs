@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HardCore.Types;
 using HardCore.Unity;
-using HardCore.Unity.Debug;
 using HardCore.Unity.GUI;
 using HardCore.Unity.MathExtensions;
 using UnityEngine;
@@ -665,7 +664,7 @@ public class HardCoreMemoryDisplay
 					string content = ti.Label + ti.TotalCount;
 
 					using (new SetColor(
-						SetColor.Type.Text,
+						SetColor.Type.Content,
 						Color.red,
 						ti == sTypeInfo[refreshTypeIndex]))
 					{

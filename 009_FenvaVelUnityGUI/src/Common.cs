@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace FenvaVel.Unity.GUI
+namespace HardCore.Unity.GUI
 {
 	/// <summary>
 	/// Scoped switch that can only narrow GUI.enabled: inside an already disabled region the GUI

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace FenvaVel.Unity.GUI
+namespace HardCore.Unity.GUI
 {
 	public static class Layout
 	{

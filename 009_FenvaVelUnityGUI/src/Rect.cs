@@ -1,7 +1,6 @@
 using UnityEngine;
-using FenvaVel.Debug;
 
-namespace FenvaVel.Unity.GUI
+namespace HardCore.Unity.GUI
 {
 	/// <summary>
 	/// Screen-space rectangle for a GUILayout area; Active is set when the rect is laid out.

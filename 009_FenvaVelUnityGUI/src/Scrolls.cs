@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace FenvaVel.Unity.GUI
+namespace HardCore.Unity.GUI
 {
 	/// <summary>
 	/// Sets a style to the given width and also widens the skin's shared thumb style; Dispose

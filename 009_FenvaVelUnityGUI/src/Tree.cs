@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace FenvaVel.Unity.GUI
+namespace HardCore.Unity.GUI
 {
 	public static class Tree
 	{

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-namespace FenvaVel.Unity.GUI
+namespace HardCore.Unity.GUI
 {
 	public static class Utility
 	{
@@ -18,7 +18,7 @@ namespace FenvaVel.Unity.GUI
 		/// Derives widget height as a fraction of the rendering camera's pixel height, falling back
 		/// to the screen height outside a camera pass.
 		/// </summary>
-		public static GUIStyle StyleWithFontSize(GUIStyle source, float widgetRatio, float fontScale)
+		public static GUIStyle StyleWithFontSize(this GUIStyle source, float widgetRatio, float fontScale)
 		{
 			return StyleWithFontSize(source, Mathf.FloorToInt(widgetRatio * (Camera.current != null ? Camera.current.pixelHeight : Screen.height)), fontScale);
 		}

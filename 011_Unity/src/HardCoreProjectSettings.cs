@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
 using UnityEngine;
-using HardCore.PathName;
+using static HardCore.PathName;
 using HardCore.Unity;
 
 using Object = UnityEngine.Object;

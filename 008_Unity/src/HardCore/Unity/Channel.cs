@@ -19,11 +19,13 @@ namespace HardCore.Unity
     Audio = (1 << 8),
     Gui = (1 << 9),
     Math = (1 << 10),
+    Info = (1 << 11),
     /// <summary>
-    /// Bit 11 is unused; each member is a single bit so channels combine with bitwise or.
+    /// Each member is a single bit so channels combine with bitwise or.
     /// </summary>
     Spawning = (1 << 12),
     ProjectSettings = (1 << 13),
-    LevelRestart = (1 << 14)
+    LevelRestart = (1 << 14),
+    Debug = (1 << 15)
   }
 }

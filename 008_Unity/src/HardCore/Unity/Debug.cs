@@ -8,8 +8,6 @@ using HardCore;
 
 namespace HardCore.Unity
 {
-  public static class Debug
-  {
     public interface IScreenSpace
     {
       /// <summary>
@@ -17,5 +15,4 @@ namespace HardCore.Unity
       /// </summary>
       bool IsOccupied(Vector2 pos);
     }
-  }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace FenvaVel.Unity.Math
+namespace HardCore.Unity.Math
 {
     /// <summary>
     /// A channel.

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace FenvaVel.Unity.MathExtensions
+namespace HardCore.Unity.MathExtensions
 {
     public static class RectExtensions
     {
@@ -10,11 +10,11 @@ namespace FenvaVel.Unity.MathExtensions
         /// </summary>
         /// <returns><c>true</c> if the specified corner has an x-coordinate that equals rect.xMin; otherwise, <c>false</c>.</returns>
         /// <param name="corner">Corner.</param>
-        public static bool IsXMin(this FenvaVel.Unity.Math.Rect.Corner corner)
+        public static bool IsXMin(this HardCore.Unity.Math.Rect.Corner corner)
         {
             // Treats xMax_yMin as holding the x bit, so any corner sharing no bit with it counts
             // as x min. This needs xMin_yMin and xMin_yMax to share no bit with xMax_yMin.
-            return (corner & FenvaVel.Unity.Math.Rect.Corner.xMax_yMin) == 0;
+            return (corner & HardCore.Unity.Math.Rect.Corner.xMax_yMin) == 0;
         }
 
         /// <summary>
@@ -22,11 +22,11 @@ namespace FenvaVel.Unity.MathExtensions
         /// </summary>
         /// <returns><c>true</c> if the specified corner has an x-coordinate that equals rect.xMax; otherwise, <c>false</c>.</returns>
         /// <param name="corner">Corner.</param>
-        public static bool IsXMax(this FenvaVel.Unity.Math.Rect.Corner corner)
+        public static bool IsXMax(this HardCore.Unity.Math.Rect.Corner corner)
         {
             // Any value with the xMax_yMin bit set is x max, including combinations that are not
             // single corners.
-            return (corner & FenvaVel.Unity.Math.Rect.Corner.xMax_yMin) != 0;
+            return (corner & HardCore.Unity.Math.Rect.Corner.xMax_yMin) != 0;
         }
 
         /// <summary>
@@ -34,10 +34,10 @@ namespace FenvaVel.Unity.MathExtensions
         /// </summary>
         /// <returns><c>true</c> if the specified corner has a y-coordinate that equals rect.yMin; otherwise, <c>false</c>.</returns>
         /// <param name="corner">Corner.</param>
-        public static bool IsYMin(this FenvaVel.Unity.Math.Rect.Corner corner)
+        public static bool IsYMin(this HardCore.Unity.Math.Rect.Corner corner)
         {
             // Uses xMin_yMax as the y bit, which mirrors how IsXMin uses xMax_yMin.
-            return (corner & FenvaVel.Unity.Math.Rect.Corner.xMin_yMax) == 0;
+            return (corner & HardCore.Unity.Math.Rect.Corner.xMin_yMax) == 0;
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace FenvaVel.Unity.MathExtensions
         /// </summary>
         /// <returns><c>true</c> if the specified corner has a y-coordinate that equals rect.yMax; otherwise, <c>false</c>.</returns>
         /// <param name="corner">Corner.</param>
-        public static bool IsYMax(this FenvaVel.Unity.Math.Rect.Corner corner)
+        public static bool IsYMax(this HardCore.Unity.Math.Rect.Corner corner)
         {
-            return (corner & FenvaVel.Unity.Math.Rect.Corner.xMin_yMax) != 0;
+            return (corner & HardCore.Unity.Math.Rect.Corner.xMin_yMax) != 0;
         }
 
         /// <summary>
@@ -56,14 +56,14 @@ namespace FenvaVel.Unity.MathExtensions
         /// <returns>The corner xMin_yMin, xMin_yMax, xMax_yMax or xMax_yMin.</returns>
         /// <param name="rect">Rect.</param>
         /// <param name="corner">Corner.</param>
-        public static Vector2 Corner(this Rect rect, FenvaVel.Unity.Math.Rect.Corner corner)
+        public static Vector2 Corner(this Rect rect, HardCore.Unity.Math.Rect.Corner corner)
         {
             // Compares against named corners rather than testing bits. Any value other than the
             // two xMin corners takes xMax, and any value other than the two yMin corners takes
             // yMax.
             return new Vector2(
-                corner == FenvaVel.Unity.Math.Rect.Corner.xMin_yMin || corner == FenvaVel.Unity.Math.Rect.Corner.xMin_yMax ? rect.xMin : rect.xMax,
-                corner == FenvaVel.Unity.Math.Rect.Corner.xMin_yMin || corner == FenvaVel.Unity.Math.Rect.Corner.xMax_yMin ? rect.yMin : rect.yMax
+                corner == HardCore.Unity.Math.Rect.Corner.xMin_yMin || corner == HardCore.Unity.Math.Rect.Corner.xMin_yMax ? rect.xMin : rect.xMax,
+                corner == HardCore.Unity.Math.Rect.Corner.xMin_yMin || corner == HardCore.Unity.Math.Rect.Corner.xMax_yMin ? rect.yMin : rect.yMax
             );
         }
 
@@ -72,18 +72,18 @@ namespace FenvaVel.Unity.MathExtensions
         /// </summary>
         /// <returns>The corners.</returns>
         /// <param name="rect">Rect.</param>
-        public static System.Collections.Generic.Dictionary<FenvaVel.Unity.Math.Rect.Corner, Vector2> Corners(this Rect rect)
+        public static System.Collections.Generic.Dictionary<HardCore.Unity.Math.Rect.Corner, Vector2> Corners(this Rect rect)
         {
             // A fresh dictionary is built on each call. Callers may change it without affecting
             // the rect.
-            System.Collections.Generic.Dictionary<FenvaVel.Unity.Math.Rect.Corner, Vector2> corners = new System.Collections.Generic.Dictionary<FenvaVel.Unity.Math.Rect.Corner, Vector2>();
+            System.Collections.Generic.Dictionary<HardCore.Unity.Math.Rect.Corner, Vector2> corners = new System.Collections.Generic.Dictionary<HardCore.Unity.Math.Rect.Corner, Vector2>();
 
             // Corners are added counterclockwise from xMin_yMin. Add throws on a duplicate key, so
             // each corner must be listed only once.
-            corners.Add(FenvaVel.Unity.Math.Rect.Corner.xMin_yMin, new Vector2(rect.xMin, rect.yMin));
-            corners.Add(FenvaVel.Unity.Math.Rect.Corner.xMin_yMax, new Vector2(rect.xMin, rect.yMax));
-            corners.Add(FenvaVel.Unity.Math.Rect.Corner.xMax_yMax, new Vector2(rect.xMax, rect.yMax));
-            corners.Add(FenvaVel.Unity.Math.Rect.Corner.xMax_yMin, new Vector2(rect.xMax, rect.yMin));
+            corners.Add(HardCore.Unity.Math.Rect.Corner.xMin_yMin, new Vector2(rect.xMin, rect.yMin));
+            corners.Add(HardCore.Unity.Math.Rect.Corner.xMin_yMax, new Vector2(rect.xMin, rect.yMax));
+            corners.Add(HardCore.Unity.Math.Rect.Corner.xMax_yMax, new Vector2(rect.xMax, rect.yMax));
+            corners.Add(HardCore.Unity.Math.Rect.Corner.xMax_yMin, new Vector2(rect.xMax, rect.yMin));
 
             return corners;
         }
@@ -203,13 +203,13 @@ namespace FenvaVel.Unity.MathExtensions
         }
 
         /// <summary>
-        /// Flips a rectangle vertically within FenvaVel.Unity.Math.Rect.Identity.
+        /// Flips a rectangle vertically within HardCore.Unity.Math.Rect.Identity.
         /// </summary>
         /// <returns>The vertical.</returns>
         /// <param name="rect">Rectangle.</param>
         public static Rect FlipVertical(this Rect rect)
         {
-            return rect.FlipVertical(FenvaVel.Unity.Math.Rect.Identity);
+            return rect.FlipVertical(HardCore.Unity.Math.Rect.Identity);
         }
 
         /// <summary>
@@ -231,13 +231,13 @@ namespace FenvaVel.Unity.MathExtensions
         }
 
         /// <summary>
-        /// Flips a rectangle horizontally within FenvaVel.Unity.Math.Rect.Identity.
+        /// Flips a rectangle horizontally within HardCore.Unity.Math.Rect.Identity.
         /// </summary>
         /// <returns>The horizontal.</returns>
         /// <param name="rect">Rectangle.</param>
         public static Rect FlipHorizontal(this Rect rect)
         {
-            return rect.FlipHorizontal(FenvaVel.Unity.Math.Rect.Identity);
+            return rect.FlipHorizontal(HardCore.Unity.Math.Rect.Identity);
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace FenvaVel.Unity.MathExtensions
         /// <param name="normalizedSection">The normalized section describing position (xMin and yMin) and size (width and height) of the section.</param>
         public static Rect Section(this Rect rect, Rect normalizedSection)
         {
-            return rect.Section(normalizedSection, FenvaVel.Unity.Math.Rect.OutOfBounds.Disallow);
+            return rect.Section(normalizedSection, HardCore.Unity.Math.Rect.OutOfBounds.Disallow);
         }
 
         /// <summary>
@@ -276,21 +276,21 @@ namespace FenvaVel.Unity.MathExtensions
         /// <param name="rect">The full rectangle which is used as reference.</param>
         /// <param name="normalizedSection">The normalized section describing position (xMin and yMin) and size (width and height) of the section.</param>
         /// <param name="outOfBounds">Configuration how to handle the case when the section does not fall within the range 0.0 to 1.0.</param>
-        public static Rect Section(this Rect rect, Rect normalizedSection, FenvaVel.Unity.Math.Rect.OutOfBounds outOfBounds)
+        public static Rect Section(this Rect rect, Rect normalizedSection, HardCore.Unity.Math.Rect.OutOfBounds outOfBounds)
         {
             // The 0.00001 tolerance lets edges that drift slightly past 0 or 1 through float error
             // still pass. Values that are clearly outside the range throw.
-            if (outOfBounds == FenvaVel.Unity.Math.Rect.OutOfBounds.Disallow &&
+            if (outOfBounds != HardCore.Unity.Math.Rect.OutOfBounds.Allow &&
                 (normalizedSection.xMin < -0.00001f ||
                     normalizedSection.xMax > 1.00001f ||
-                    normalizedSection.yMin < -0.00001f ||
-                    normalizedSection.yMax > 1.00001f)
+                    (normalizedSection.yMin < -0.00001f && (outOfBounds & HardCore.Unity.Math.Rect.OutOfBounds.Top) == 0) ||
+                    (normalizedSection.yMax > 1.00001f && (outOfBounds & HardCore.Unity.Math.Rect.OutOfBounds.Bottom) == 0))
                 )
             {
                 throw new ArgumentException("Invalid section " + normalizedSection.ToString("0.000000") + ": all edges must be in the range [0.0, 1.0]!", "normalizedSection");
             }
 
-            // With outOfBounds set to anything other than Disallow, the section may extend past
+            // With Allow (or Top/Bottom for those edges) the section may extend past
             // rect. For rect (10, 20, 100, 50) and section (0.5, 0, 0.5, 1) the result is (60, 20,
             // 50, 50).
             return new Rect(

@@ -20,7 +20,11 @@ namespace HardCore.Unity.Math
 		public const int XMax = 1 << 0;
 		public const int YMax = 1 << 1;
 		
-		public enum OutOfBounds { Disallow, Allow }
+		/// <summary>
+		/// Top and Bottom let a section pass those edges only (GUI y grows downward).
+		/// </summary>
+		[Flags]
+		public enum OutOfBounds { Disallow = 0, Top = 1 << 0, Bottom = 1 << 1, Allow = ~0 }
 		
 		
 		/// <summary>
