@@ -20,7 +20,7 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Debug
     {
@@ -32,13 +32,10 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write(LogType.Log, message, ""); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(LogType.Error, message, Environment.StackTrace); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void Break() { }
-        public static void LogException(Exception exception)
+        internal static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
         }
@@ -62,7 +59,7 @@ namespace UnityEngine
         public static void Quit() { Engine.quitRequested = true; }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class PlayerPrefs
     {
@@ -82,7 +79,7 @@ namespace UnityEngine
                         var parts = line.Split('\t');
                         if (parts.Length != 3) continue;
                         string key = Unescape(parts[1]), text = Unescape(parts[2]);
-                        values[key] = parts[0] == "i" ? int.Parse(text) : parts[0] == "f" ? float.Parse(text, System.Globalization.CultureInfo.InvariantCulture) : (object)text;
+                        values[key] = parts[0] == "i" ? int.Parse(text) : (object)text;
                     }
                 return values;
             }
@@ -102,12 +99,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static void Save()
         {
@@ -115,21 +109,14 @@ namespace UnityEngine
             var file = Engine.PlayerPrefsPath;
             var dir = Path.GetDirectoryName(Path.GetFullPath(file));
             Directory.CreateDirectory(dir);
-            File.WriteAllLines(file, values.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t"
-                + Escape(p.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : p.Value.ToString())), Encoding.UTF8);
+            File.WriteAllLines(file, values.Select(p => (p.Value is int ? "i" : "s") + "\t" + Escape(p.Key) + "\t" + Escape(p.Value.ToString())), Encoding.UTF8);
         }
     }
 
     public class TextAsset : Object
     {
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public byte[] bytes { get; internal set; } = new byte[0];
+        public string text { get; internal set; } = "";
         public override string ToString() { return text; }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
     }
 
     public static class Resources
@@ -142,11 +129,10 @@ namespace UnityEngine
             var dir = Path.Combine(Engine.ResourcesPath, Path.GetDirectoryName(path) ?? "");
             var name = Path.GetFileName(path);
             var file = Directory.Exists(dir) ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name) : null;
-            return file == null ? null : new TextAsset { name = name, bytes = File.ReadAllBytes(file) };
+            return file == null ? null : new TextAsset { name = name, text = File.ReadAllText(file) };
         }
         public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.Find(type, true).ToArray(); }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Engine.Find(typeof(T), true).Cast<T>().ToArray(); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+        public static void UnloadUnusedAssets() { }
     }
 
     public static class Screen
@@ -154,13 +140,12 @@ namespace UnityEngine
         public static int width { get { return 1024; } }
         public static int height { get { return 768; } }
         public static float dpi { get { return 96f; } }
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; } = -2;
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class SystemInfo
@@ -173,13 +158,11 @@ namespace UnityEngine
         public static uint usedHeapSize { get { return (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue); } }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -195,13 +178,13 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return false; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Pause = 19, Escape = 27 }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2 }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft = 0, MiddleLeft = 3, MiddleCenter = 4 }
 
     public struct LayerMask
     {
@@ -228,7 +211,7 @@ namespace UnityEngine
         {
             get
             {
-                return (Camera)Object.FindObjectOfType(typeof(Camera)) ?? new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+                return (Camera)Object.FindObjectOfType(typeof(Camera)) ?? new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
             }
         }
         // A 2D view looking down +z at the camera's x/y, orthographicSize world units from centre to top.
@@ -238,7 +221,7 @@ namespace UnityEngine
             var p = transform.position;
             return new Vector3((position.x - p.x) * PixelsPerUnit + pixelWidth / 2f, (position.y - p.y) * PixelsPerUnit + pixelHeight / 2f, position.z - p.z);
         }
-        public Vector3 ScreenToWorldPoint(Vector3 position)
+        internal Vector3 ScreenToWorldPoint(Vector3 position)
         {
             var p = transform.position;
             return new Vector3((position.x - pixelWidth / 2f) / PixelsPerUnit + p.x, (position.y - pixelHeight / 2f) / PixelsPerUnit + p.y, position.z + p.z);
@@ -251,14 +234,9 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position) { return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), Vector3.forward); }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
         public float scaleFactor { get; set; } = 1f;
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
         public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
     }
 
@@ -275,8 +253,7 @@ namespace UnityEngine
             worldPoint = screenPoint;
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
         {
             return rect.rect.Contains(rect.InverseTransformPoint(screenPoint));
         }
@@ -304,8 +281,6 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
     }
 
-    public class Rigidbody2D : Component { }
-
     public class SpringJoint2D : Behaviour
     {
         public Vector2 connectedAnchor { get; set; }
@@ -322,13 +297,11 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
+        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { }
     }
 
     public class ParticleSystem : Component
@@ -356,7 +329,6 @@ namespace UnityEngine
         readonly Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -365,7 +337,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect rect { get; set; }
-        public Texture2D texture { get; set; }
     }
 
     public class Material : Object
@@ -378,7 +349,6 @@ namespace UnityEngine
         Material[] materialList = { new Material() };
         public bool enabled { get; set; } = true;
         public Material[] materials { get { return materialList; } set { materialList = value; } }
-        public Material material { get { return materialList[0]; } set { materialList[0] = value; } }
     }
 
     // ---- attributes (data only) ----
@@ -386,29 +356,27 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
+    public class SpaceAttribute : PropertyAttribute { }
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TextAreaAttribute : PropertyAttribute
     {
-        public readonly int minLines, maxLines;
-        public TextAreaAttribute() { minLines = 3; maxLines = 3; }
-        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
+        public TextAreaAttribute() { }
+        public TextAreaAttribute(int minLines, int maxLines) { }
     }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+    public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { componentMenu = menuName; } public string componentMenu { get; private set; } }
+    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+        internal readonly Type[] types;
+        public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
     }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
@@ -426,8 +394,7 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-        public string oldName { get; private set; }
+        public FormerlySerializedAsAttribute(string oldName) { }
     }
 }
 
@@ -436,7 +403,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
+        internal int buildIndex;
     }
 
     public static class SceneManager

@@ -15,8 +15,8 @@ namespace UnityEngineHost
     {
         internal sealed class Invocation
         {
-            internal readonly MonoBehaviour owner; internal readonly string method; internal float at; internal readonly float repeat;
-            internal Invocation(MonoBehaviour owner, string method, float at, float repeat) { this.owner = owner; this.method = method; this.at = at; this.repeat = repeat; }
+            internal readonly MonoBehaviour owner; internal readonly string method; internal readonly float at;
+            internal Invocation(MonoBehaviour owner, string method, float at) { this.owner = owner; this.method = method; this.at = at; }
         }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -62,13 +62,13 @@ namespace UnityEngineHost
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
             foreach (var i in invokes.Where(i => i.at <= time).ToList())
             {
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (i.owner) Call(i.owner, i.method);
             }
             Resume(false);
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
             GUI.BeginFrame();
-            foreach (var b in Behaviours()) if (b.isActiveAndEnabled && b.awoken) Call(b, "OnGUI");
+            foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "OnGUI");
             GUI.EndFrame();
             Resume(true);
             foreach (var d in doomed.Where(d => d.Value <= time).ToList()) { doomed.Remove(d); DestroyNow(d.Key); }
@@ -93,6 +93,8 @@ namespace UnityEngineHost
             time = deltaTime = 0f; frameCount = 0; quitRequested = HasQuit = false;
             GUI.ResetState();
             PlayerPrefs.values = null;
+            UnityEngine.SceneManagement.SceneManager.activeScene = "";
+            UnityEngine.SceneManagement.SceneManager.activeIndex = -1;
         }
 
         internal static List<Transform> Roots() { return objects.Where(g => g.transform.parent == null).Select(g => g.transform).ToList(); }
@@ -140,8 +142,8 @@ namespace UnityEngineHost
         internal static Component Add(GameObject go, Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (required != null && go.GetComponent(required) == null) Add(go, required);
+                foreach (var required in r.types)
+                    if (go.GetComponent(required) == null) Add(go, required);
             var c = AddRaw(go, type);
             Fill(c, 0);
             if (go.activeInHierarchy) Wake(c);
@@ -152,7 +154,6 @@ namespace UnityEngineHost
         {
             assets.Add(asset);
             Fill(asset, 0);
-            asset.hideFlags = HideFlags.None;
             Call(asset, "Awake");
             Call(asset, "OnEnable");
             return asset;
@@ -388,7 +389,7 @@ namespace UnityEngineHost
         }
 
         // ---- Instantiate ----
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var go = original as GameObject ?? (original as Component)?.gameObject;
@@ -403,14 +404,13 @@ namespace UnityEngineHost
             var root = Shell(go, map);
             root.name = go.name + "(Clone)";
             foreach (var pair in map.ToList()) if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map, 0);
-            if (parent != null) root.transform.SetParent(parent, false);
             Activation(root, () => root.active = go.active);
             return map[original];
         }
 
         static GameObject Shell(GameObject source, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name) { layer = source.layer, tag = source.tag, active = source.active };
+            var go = new GameObject(source.name) { layer = source.layer, active = source.active };
             if (map.Count == 0) go.active = false;
             map[source] = go;
             if (source.transform is RectTransform) AddRaw(go, typeof(RectTransform));
@@ -439,17 +439,19 @@ namespace UnityEngineHost
             if (depth > 7) return false;
             if (value is Array array)
             {
-                var copy = Array.CreateInstance(type.GetElementType(), array.Length);
+                var element = array.GetType().GetElementType();
+                var copy = Array.CreateInstance(element, array.Length);
                 for (int i = 0; i < array.Length; i++)
-                    if (CloneValue(array.GetValue(i), type.GetElementType(), map, depth + 1, out var item)) copy.SetValue(item, i);
+                    if (CloneValue(array.GetValue(i), element, map, depth + 1, out var item)) copy.SetValue(item, i);
                 result = copy;
                 return true;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            var listType = value.GetType();
+            if (listType.IsGenericType && listType.GetGenericTypeDefinition() == typeof(List<>))
             {
-                var copy = (IList)New(type);
+                var copy = (IList)New(listType);
                 foreach (var element in (IList)value)
-                    copy.Add(CloneValue(element, type.GetGenericArguments()[0], map, depth + 1, out var item) ? item : null);
+                    copy.Add(CloneValue(element, listType.GetGenericArguments()[0], map, depth + 1, out var item) ? item : null);
                 result = copy;
                 return true;
             }

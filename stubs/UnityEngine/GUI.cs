@@ -38,13 +38,10 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text) { Draw("Label", text); }
         public static void Label(Rect position, string text, GUIStyle style) { Draw("Label", text); }
-        public static void Label(Rect position, GUIContent content) { Draw("Label", content.text); }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { Draw("Label", content.text); }
         public static void Box(Rect position, string text) { Draw("Box", text); }
         public static void Box(Rect position, string text, GUIStyle style) { Draw("Box", text); }
         public static bool Button(Rect position, string text) { return Clickable("Button", text); }
         public static bool Button(Rect position, string text, GUIStyle style) { return Clickable("Button", text); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Clickable("Button", content.text); }
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar)
@@ -87,8 +84,7 @@ namespace UnityEngine
 
     public class GUIContent
     {
-        public string text { get; set; }
-        public GUIContent() { text = ""; }
+        internal readonly string text;
         public GUIContent(string text) { this.text = text; }
     }
 
@@ -97,40 +93,35 @@ namespace UnityEngine
         public int left { get; set; }
         public int right { get; set; }
         public int top { get; set; }
-        public int bottom { get; set; }
-        public int horizontal { get { return left + right; } }
+        internal int bottom;
+        internal int horizontal { get { return left + right; } }
         public int vertical { get { return top + bottom; } }
-        public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
     }
 
     public class GUIStyleState
     {
         public Texture2D background { get; set; }
-        public Color textColor { get; set; } = Color.black;
     }
 
     public sealed class GUIStyle
     {
-        public string name { get; set; } = "";
+        internal string name = "";
         public GUIStyleState normal { get; set; } = new GUIStyleState();
-        public RectOffset padding { get; set; } = new RectOffset();
-        public RectOffset margin { get; set; } = new RectOffset();
+        public RectOffset padding { get; set; } = new RectOffset(0, 0, 0, 0);
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
-        public bool wordWrap { get; set; }
         public Vector2 contentOffset { get; set; }
         public float fixedWidth { get; set; }
         public float fixedHeight { get; set; }
 
-        public GUIStyle() { }
+        internal GUIStyle() { }
         public GUIStyle(GUIStyle other)
         {
-            name = other.name; alignment = other.alignment; fontSize = other.fontSize; wordWrap = other.wordWrap;
+            name = other.name; alignment = other.alignment; fontSize = other.fontSize;
             contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
-            normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor };
+            normal = new GUIStyleState { background = other.normal.background };
             padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
-            margin = new RectOffset(other.margin.left, other.margin.right, other.margin.top, other.margin.bottom);
         }
         public static implicit operator GUIStyle(string str) { return GUI.skin.FindStyle(str) ?? new GUIStyle { name = str }; }
 
@@ -146,19 +137,18 @@ namespace UnityEngine
 
     public sealed class GUISkin : ScriptableObject
     {
-        public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
+        readonly GUIStyle box = new GUIStyle { name = "box" }, button = new GUIStyle { name = "button", alignment = TextAnchor.MiddleCenter };
         public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-        public GUIStyle button { get; set; } = new GUIStyle { name = "button", alignment = TextAnchor.MiddleCenter };
         public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-        public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
         public GUIStyle horizontalScrollbar { get; set; } = new GUIStyle { name = "horizontalscrollbar", fixedHeight = 15f };
         public GUIStyle horizontalScrollbarThumb { get; set; } = new GUIStyle { name = "horizontalscrollbarthumb", fixedHeight = 15f };
         public GUIStyle verticalScrollbar { get; set; } = new GUIStyle { name = "verticalscrollbar", fixedWidth = 15f };
         public GUIStyle verticalScrollbarThumb { get; set; } = new GUIStyle { name = "verticalscrollbarthumb", fixedWidth = 15f };
 
-        public GUIStyle FindStyle(string styleName)
+        internal GUISkin() { }
+        internal GUIStyle FindStyle(string styleName)
         {
-            return new[] { box, label, button, textField, toggle, horizontalScrollbar, horizontalScrollbarThumb, verticalScrollbar, verticalScrollbarThumb }
+            return new[] { box, label, button, textField, horizontalScrollbar, horizontalScrollbarThumb, verticalScrollbar, verticalScrollbarThumb }
                 .FirstOrDefault(s => string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase));
         }
     }

@@ -41,18 +41,9 @@ namespace UnityEngine
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go) go.transform.root.gameObject.keepOnLoad = true;
         }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var clone = (T)Engine.Clone(original, null);
-            var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type type) { return Engine.Find(type, false).FirstOrDefault(); }
+        internal static Object FindObjectOfType(Type type) { return Engine.Find(type, false).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Find(typeof(T), false).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type) { return Engine.Find(type, false).ToArray(); }
     }
@@ -62,47 +53,37 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal bool active = true, keepOnLoad;
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
             Engine.AddRaw(this, components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform));
             Engine.objects.Add(this);
-            foreach (var type in components.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(type);
+            foreach (var type in components.Where(t => !typeof(Transform).IsAssignableFrom(t))) Engine.Add(this, type);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public void SetActive(bool value) { Engine.SetActive(this, value); }
 
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type componentType) { return Engine.Add(this, componentType); }
+        public T AddComponent<T>() where T : Component { return (T)Engine.Add(this, typeof(T)); }
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
-        public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
-        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+        internal Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        internal T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
         }
-        public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        internal T GetComponentInParent<T>()
         {
-            var found = new List<T>();
             for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.components.OfType<T>());
-            return found.ToArray();
+                foreach (var c in t.gameObject.components.OfType<T>())
+                    if (t.gameObject.activeInHierarchy) return c;
+            return default(T);
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            Engine.Message(new[] { this }, methodName, value, options);
-        }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             Engine.Message(Engine.Tree(this).Where(g => g.activeInHierarchy), methodName, parameter, options);
@@ -129,21 +110,14 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner != null ? owner.transform : null; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         internal override string GetName() { return owner != null ? owner.name : base.GetName(); }
         internal override void SetName(string value) { if (owner != null) owner.name = value; else base.SetName(value); }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
+        public T[] GetComponents<T>() { return owner.components.OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             owner.BroadcastMessage(methodName, parameter, options);
@@ -159,41 +133,22 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var routine = (IEnumerator)Engine.Call(this, methodName, value == null ? new object[0] : new[] { value });
+            var routine = (IEnumerator)Engine.Call(this, methodName);
             return routine == null ? null : Engine.StartRoutine(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) { Engine.StopRoutines(r => r.owner == this && r.method == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopRoutines(r => r.owner == this && r.stack.Contains(routine)); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopRoutines(r => r == routine); }
         public void StopAllCoroutines() { Engine.StopRoutines(r => r.owner == this); }
 
-        public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation(this, methodName, Engine.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.invokes.Add(new Engine.Invocation(this, methodName, Engine.time + time, repeatRate));
-        }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation(this, methodName, Engine.time + time)); }
     }
 
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return Engine.AddAsset((ScriptableObject)Engine.New(type)); }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null);
-            return type == null ? null : CreateInstance(type);
-        }
+        static ScriptableObject CreateInstance(Type type) { return Engine.AddAsset((ScriptableObject)Engine.New(type)); }
     }
 
     public class Transform : Component, IEnumerable
@@ -207,7 +162,7 @@ namespace UnityEngine
         internal virtual Vector3 LocalPos { get { return localPos; } set { localPos = value; } }
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
-        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
+        internal Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
@@ -241,7 +196,7 @@ namespace UnityEngine
             set { localRot = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScl) : localScl; } }
+        internal Vector3 lossyScale { get { return parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScl) : localScl; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -256,15 +211,9 @@ namespace UnityEngine
             var p = Quaternion.Inverse(localRot) * ((parentTransform != null ? parentTransform.InverseTransformPoint(position) : position) - LocalPos);
             return new Vector3(Div(p.x, localScl.x), Div(p.y, localScl.y), Div(p.z, localScl.z));
         }
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-        public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers); }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
-            if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
+            if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position);
         }
 
         public int GetSiblingIndex() { return parentTransform != null ? parentTransform.children.IndexOf(this) : Engine.Roots().IndexOf(this); }
@@ -277,22 +226,18 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.parentTransform) if (t == parent) return true; return false; }
-        public Transform Find(string name)
+        public Transform FindChild(string name)
         {
             var t = this;
             foreach (var part in name.Split('/'))
                 if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
             return t;
         }
-        public Transform FindChild(string name) { return Find(name); }
-        public void DetachChildren() { foreach (var child in children.ToList()) child.SetParent(null); }
     }
 
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         Vector2 anchorMinValue = new Vector2(0.5f, 0.5f), anchorMaxValue = new Vector2(0.5f, 0.5f), pivotValue = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get; set; }
@@ -300,11 +245,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get { return anchorMinValue; } set { anchorMinValue = value; } }
         public Vector2 anchorMax { get { return anchorMaxValue; } set { anchorMaxValue = value; } }
         public Vector2 pivot { get { return pivotValue; } set { pivotValue = value; } }
-        public Vector3 anchoredPosition3D
-        {
-            get { return new Vector3(anchoredPosition.x, anchoredPosition.y, localPos.z); }
-            set { anchoredPosition = value; localPos.z = value.z; }
-        }
 
         Rect ParentRect { get { return parentTransform is RectTransform p ? p.rect : new Rect(0f, 0f, 0f, 0f); } }
         Vector2 AnchorPoint
@@ -358,7 +298,7 @@ namespace UnityEngine
             else s.y = size - pr.height * (anchorMax.y - anchorMin.y);
             sizeDelta = s;
         }
-        public void GetLocalCorners(Vector3[] fourCornersArray)
+        void GetLocalCorners(Vector3[] fourCornersArray)
         {
             var r = rect;
             fourCornersArray[0] = new Vector3(r.xMin, r.yMin);
@@ -407,12 +347,5 @@ namespace UnityEngine
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 }

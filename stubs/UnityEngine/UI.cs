@@ -14,10 +14,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
-    public abstract class UnityEventBase { }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
@@ -27,13 +24,11 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
+    public abstract class UnityEvent<T0>
     {
         [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke(T0 arg0) { foreach (var call in calls.ToList()) call(arg0); }
+        internal void Invoke(T0 arg0) { foreach (var call in calls.ToList()) call(arg0); }
     }
 }
 
@@ -48,23 +43,16 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
     }
 
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
-        public enum InputButton { Left, Right, Middle }
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
@@ -75,7 +63,7 @@ namespace UnityEngine.EventSystems
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
-        public virtual bool IsActive() { return isActiveAndEnabled; }
+        internal virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
     public class EventSystem : UIBehaviour
@@ -88,7 +76,6 @@ namespace UnityEngine.EventSystems
         }
         protected override void OnEnable() { currentSystem = this; }
         // No pointer is ever over the headless UI.
-        public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 }
@@ -100,25 +87,18 @@ namespace UnityEngine.UI
         public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
         public void SetNativeSize()
         {
             if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size;
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text { get; set; } = "";
         public int fontSize { get; set; } = 14;
@@ -128,29 +108,23 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-        public override bool IsActive() { return base.IsActive() && interactable; }
+        public Image image { get; set; }
+        internal override bool IsActive() { return base.IsActive() && interactable; }
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
-        public virtual void Select() { }
     }
 
     public class Button : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public UnityEvent onClick { get; set; } = new UnityEvent();
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive()) onClick.Invoke(); }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         bool on;
         ToggleGroup toggleGroup;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
         public ToggleGroup group
         {
             get { return toggleGroup; }
@@ -165,7 +139,6 @@ namespace UnityEngine.UI
                 if (!value && toggleGroup != null && !toggleGroup.allowSwitchOff && !toggleGroup.OthersOn(this)) return;
                 on = value;
                 if (on && toggleGroup != null) toggleGroup.TurnOthersOff(this);
-                onValueChanged.Invoke(on);
             }
         }
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive()) isOn = !isOn; }
@@ -183,29 +156,13 @@ namespace UnityEngine.UI
             foreach (var t in Members().Where(t => t != toggle)) t.isOn = false;
             allowSwitchOff = allow;
         }
-        public bool AnyTogglesOn() { return Members().Any(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn); }
-        public void SetAllTogglesOff()
-        {
-            bool allow = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (var t in Members()) t.isOn = false;
-            allowSwitchOff = allow;
-        }
     }
 
     public class InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        string value = "";
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public string text
-        {
-            get { return value; }
-            set { var v = value ?? ""; if (this.value != v) { this.value = v; onValueChanged.Invoke(v); } }
-        }
+        public string text { get; set; } = "";
     }
 
     public class Dropdown : Selectable
@@ -213,41 +170,21 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            public string text { get; set; }
-            public Sprite image { get; set; }
-            public OptionData() { }
+            internal readonly string text;
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
         int selected;
-        public List<OptionData> options { get; set; } = new List<OptionData>();
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        public int value
-        {
-            get { return selected; }
-            set
-            {
-                int v = Mathf.Clamp(value, 0, Math.Max(options.Count - 1, 0));
-                if (v != selected) { selected = v; onValueChanged.Invoke(v); }
-            }
-        }
+        readonly List<OptionData> options = new List<OptionData>();
+        public int value { get { return selected; } set { selected = Mathf.Clamp(value, 0, Math.Max(options.Count - 1, 0)); } }
         public void AddOptions(List<string> options) { this.options.AddRange(options.Select(o => new OptionData(o))); }
         public void AddOptions(List<OptionData> options) { this.options.AddRange(options); }
         public void ClearOptions() { options.Clear(); selected = 0; }
-        public void RefreshShownValue() { }
     }
 
     public class Scrollbar : Selectable
     {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
         float position;
-        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
-        public float value
-        {
-            get { return position; }
-            set { float v = Mathf.Clamp01(value); if (v != position) { position = v; onValueChanged.Invoke(v); } }
-        }
+        public float value { get { return position; } set { position = Mathf.Clamp01(value); } }
     }
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
@@ -255,30 +192,21 @@ namespace UnityEngine.UI
         public RectTransform content { get; set; }
         public Scrollbar horizontalScrollbar { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
-        public Vector2 velocity { get; set; }
-        public float horizontalNormalizedPosition
-        {
-            get { return horizontalScrollbar != null ? horizontalScrollbar.value : horizontal; }
-            set { horizontal = Mathf.Clamp01(value); if (horizontalScrollbar != null) horizontalScrollbar.value = horizontal; }
-        }
         public float verticalNormalizedPosition
         {
             get { return verticalScrollbar != null ? verticalScrollbar.value : vertical; }
             set { vertical = Mathf.Clamp01(value); if (verticalScrollbar != null) verticalScrollbar.value = vertical; }
         }
-        float horizontal, vertical;
+        float vertical;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
         public virtual void CalculateLayoutInputVertical() { }
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
-        public TextAnchor childAlignment { get; set; }
+        public RectOffset padding { get; set; } = new RectOffset(0, 0, 0, 0);
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -287,17 +215,10 @@ namespace UnityEngine.UI
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1f;
         public float minHeight { get; set; } = -1f;
-        public float preferredWidth { get; set; } = -1f;
-        public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
     }
 
     public class AspectRatioFitter : UIBehaviour

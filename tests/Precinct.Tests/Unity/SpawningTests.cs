@@ -21,7 +21,7 @@ namespace Precinct.Tests.Unity {
 			Assert.False(copy.gameObject.activeSelf);
 			Assert.NotNull(copy.GetComponent<HardCoreSpawnable>());
 
-			spawner.SendMessage("Event", "Alarm");
+			spawner.BroadcastMessage("Event", "Alarm");
 			Engine.Frame();
 			Assert.True(copy.gameObject.activeSelf);
 			Assert.Equal(new Vector3(3f, 4f, 0f), copy.position);
@@ -34,7 +34,7 @@ namespace Precinct.Tests.Unity {
 			spawner.SpawnTarget = new GameObject("Siren");
 			spawner.SpawnEvents.Add("Alarm");
 			Engine.Frame();
-			spawner.SendMessage("Event", "Fire");
+			spawner.BroadcastMessage("Event", "Fire");
 			Engine.Frame();
 			Assert.False(HardCoreSpawnDepot.Instance.transform.GetChild(0).gameObject.activeSelf);
 		}
