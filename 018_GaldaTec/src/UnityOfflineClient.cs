@@ -122,7 +122,7 @@ namespace GaldaTec
 
         void _ServerReceiveMessage(string command)
         {
-            server.HandleRequest("a", -1, command, mayI, doit, null);
+            server.HandleRequest("a", -1, command, mayI, doit);
             // Sends only events after the client's cursor, so each event is shown once; the cursor
             // must not be reset between commands.
             string sendStr = server.SerializeSomeEvents(lastProcessedEvent);
