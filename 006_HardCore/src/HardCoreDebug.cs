@@ -22,6 +22,8 @@ namespace HardCore {
       Always,
       Low,
       High,
+      Verbose,
+      Error = Always,
       /// <summary>
       /// Default shares the value of Low, so it is the same threshold.
       /// </summary>
@@ -275,6 +277,13 @@ namespace HardCore {
   
     public static void Error(StringDelegate str) {
       sErrorStream(string.Format("{0} :: {1} -> {2}", sLogPrefix(), getExternalCallingMethod(), str()));
+    }
+
+    // Formats the message, sends it to the error stream and returns it (e.g. for an exception).
+    public static string Error(string format, params object[] args) {
+      string str = string.Format(format, args);
+      Error(str);
+      return str;
     }
 
     public static void Assert(bool value, string str) {
