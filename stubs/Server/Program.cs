@@ -1,0 +1,49 @@
+// Stand-in for the game's back-end servers, which are not in the tree: one console program on
+// 127.0.0.1 over one registry (Registry.cs, kept in a JSON file).
+//   dotnet run --project stubs/Server -- [--port N] [--data PATH] [--online-version N]
+// (or SERVER_PORT, SERVER_DATA, ONLINE_VERSION; defaults 1337, server-data.json, 1).
+// The Parse back end (ParseService.cs) answers at http://127.0.0.1:<port>/ the paths signup, login,
+// logout, requestPasswordReset, facebookLogin, classes/_User and the cloud functions
+// functions/CreateOnlineGame, functions/AcceptInvite, functions/GetMyOnlineGames.
+// The online version number is served at functions/GetVersion: {"result": N} (any method, no session
+// needed; through the Parse stand-in ParseCloud.CallFunctionAsync<long>("GetVersion", …)).
+// In-process (tests): using (var host = new Host(new Settings { Port = p, DataFile = f })) { … }
+using System;
+using System.Threading;
+
+namespace Server
+{
+    // The running server: the registry and the services over it; Dispose stops them.
+    public sealed class Host : IDisposable
+    {
+        public readonly Registry Registry;
+        readonly ParseService parse;
+
+        public Host(Settings settings)
+        {
+            Registry = new Registry(settings.DataFile);
+            parse = new ParseService(Registry, settings);
+        }
+
+        public void Dispose()
+        {
+            parse.Dispose();
+        }
+    }
+
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Settings settings = Settings.FromArgs(args);
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+            using (new Host(settings))
+            {
+                Console.WriteLine("Parse back end on http://127.0.0.1:{0}/, data in {1}, online version {2}. Ctrl+C stops.",
+                    settings.Port, settings.DataFile, settings.OnlineVersion);
+                stop.Wait();
+            }
+        }
+    }
+}
