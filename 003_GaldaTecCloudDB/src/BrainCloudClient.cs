@@ -424,9 +424,7 @@ namespace GaldaTec.CloudDB
                     foreach (JSONNode p in players) 
                     {
                         var pId = p ["profileId"];
-                        // Compared as object, so this is a reference comparison and not a string
-                        // comparison.
-                        if (pId == (object)User.Id) 
+                        if ((string)pId == User.Id) 
                         {
                             myIndex = i;
                             break;
@@ -451,14 +449,13 @@ namespace GaldaTec.CloudDB
             RunScriptFailureDelegate failure)
         {
             // Captured before the call so a change of user while the script runs is reported as
-            // NotLoggedIn.
+            // LoggedOut.
             var preUser = User as User;
             scriptService.RunScript (scriptName, jsonScriptData, 
                 (json, cbObject)=>
                 {
-                    // Compared by reference with the cast; User builds a new object each time, so
-                    // a match needs both sides to be null.
-                    success(preUser == User as User ? UserStatus.LoggedIn : UserStatus.NotLoggedIn, json, cbObject);
+                    // Compared with User's ==, which matches the same Id.
+                    success(preUser == User as User ? UserStatus.LoggedIn : UserStatus.LoggedOut, json, cbObject);
                 },
                 (status, reasonCode, jsonError, cbObject) =>
                 {

@@ -185,8 +185,7 @@ namespace GaldaTec.CloudDB
         public void AcceptInvite(GameCode code, AcceptInviteSuccessDelegate success, AcceptInviteFailureDelegate failure)
         {
             IDictionary<string, object> data = new Dictionary<string, object>();
-            // The code object itself is sent, not its string form.
-            data.Add("licensePlate", code);
+            data.Add("licensePlate", (string)code);
 
             Parse.ParseCloud.CallFunctionAsync<string>("AcceptInvite", data).ContinueWith (t =>
             {

@@ -5,6 +5,7 @@
 // The Parse back end (ParseService.cs) answers at http://127.0.0.1:<port>/ the paths signup, login,
 // logout, requestPasswordReset, facebookLogin, classes/_User and the cloud functions
 // functions/CreateOnlineGame, functions/AcceptInvite, functions/GetMyOnlineGames.
+// The brainCloud back end (BrainCloudService.cs) answers at http://127.0.0.1:<port>/braincloud/.
 // The online version number is served at functions/GetVersion: {"result": N} (any method, no session
 // needed; through the Parse stand-in ParseCloud.CallFunctionAsync<long>("GetVersion", …)).
 // In-process (tests): using (var host = new Host(new Settings { Port = p, DataFile = f })) { … }
@@ -18,15 +19,18 @@ namespace Server
     {
         public readonly Registry Registry;
         readonly ParseService parse;
+        readonly BrainCloudService brainCloud;
 
         public Host(Settings settings)
         {
             Registry = new Registry(settings.DataFile);
             parse = new ParseService(Registry, settings);
+            brainCloud = new BrainCloudService(Registry, settings);
         }
 
         public void Dispose()
         {
+            brainCloud.Dispose();
             parse.Dispose();
         }
     }

@@ -102,7 +102,9 @@ namespace Server
             lock (data)
             {
                 User user = data.Users.FirstOrDefault(u => u.Username == username);
-                if (user == null || user.PasswordHash == null || Hash(password ?? "", user.PasswordSalt) != user.PasswordHash)
+                if (user == null)
+                    throw new RegistryException(RegistryException.Reason.NotFound, "No user is named " + username);
+                if (user.PasswordHash == null || Hash(password ?? "", user.PasswordSalt) != user.PasswordHash)
                     throw new RegistryException(RegistryException.Reason.BadLogin, "Invalid username/password");
                 return user;
             }
