@@ -35,6 +35,35 @@ namespace ExitGames.Client.Photon.LoadBalancing
             throw new IOException("Unknown message kind " + kind);
         }
 
+        // The server's halves: an operation read from a client, a response and an event sent to it.
+        internal static byte ReadOperation(BinaryReader r, out Dictionary<byte, object> parameters)
+        {
+            byte kind = r.ReadByte();
+            byte code = r.ReadByte();
+            if (kind != Operation)
+                throw new IOException("Unknown message kind " + kind);
+            parameters = (Dictionary<byte, object>) ReadValue(r);
+            return code;
+        }
+
+        internal static void WriteResponse(BinaryWriter w, byte operationCode, short returnCode, string debugMessage, Dictionary<byte, object> parameters)
+        {
+            w.Write(Response);
+            w.Write(operationCode);
+            w.Write(returnCode);
+            WriteValue(w, debugMessage);
+            WriteValue(w, parameters);
+            w.Flush();
+        }
+
+        internal static void WriteEvent(BinaryWriter w, byte eventCode, Dictionary<byte, object> parameters)
+        {
+            w.Write(Event);
+            w.Write(eventCode);
+            WriteValue(w, parameters);
+            w.Flush();
+        }
+
         // The types that the operations and the game's events carry.
         internal static void WriteValue(BinaryWriter w, object value)
         {

@@ -7,6 +7,8 @@
 // functions/CreateOnlineGame, functions/AcceptInvite, functions/GetMyOnlineGames.
 // The online version number is served at functions/GetVersion: {"result": N} (any method, no session
 // needed; through the Parse stand-in ParseCloud.CallFunctionAsync<long>("GetVersion", …)).
+// The room server (RoomService.cs) that the Photon stand-in talks to listens on 127.0.0.1:<room port>
+// (--room-port N or ROOM_PORT, default 5055, as the client's PHOTON_SERVER default).
 // In-process (tests): using (var host = new Host(new Settings { Port = p, DataFile = f })) { … }
 using System;
 using System.Threading;
@@ -18,16 +20,19 @@ namespace Server
     {
         public readonly Registry Registry;
         readonly ParseService parse;
+        readonly RoomService rooms;
 
         public Host(Settings settings)
         {
             Registry = new Registry(settings.DataFile);
             parse = new ParseService(Registry, settings);
+            rooms = new RoomService(Registry, settings);
         }
 
         public void Dispose()
         {
             parse.Dispose();
+            rooms.Dispose();
         }
     }
 
@@ -40,8 +45,8 @@ namespace Server
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
             using (new Host(settings))
             {
-                Console.WriteLine("Parse back end on http://127.0.0.1:{0}/, data in {1}, online version {2}. Ctrl+C stops.",
-                    settings.Port, settings.DataFile, settings.OnlineVersion);
+                Console.WriteLine("Parse back end on http://127.0.0.1:{0}/, rooms on 127.0.0.1:{3}, data in {1}, online version {2}. Ctrl+C stops.",
+                    settings.Port, settings.DataFile, settings.OnlineVersion, settings.RoomPort);
                 stop.Wait();
             }
         }

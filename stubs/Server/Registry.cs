@@ -1,7 +1,8 @@
 // Stand-in for the back end's stored data, shared by every service of the server stand-in: accounts
 // (e-mail as user name, password, display name, Facebook link), sessions, the online games (invite
-// code, config, seats, status) and password-reset requests. Each change is written to the data file
-// at once, so a restart keeps it all. Every public member locks the registry.
+// code, config, seats, status, the hosted game between rooms) and password-reset requests. Each
+// change is written to the data file at once, so a restart keeps it all. Every public member locks
+// the registry.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +38,11 @@ namespace Server
         // "seatIndex~text" from the game's status builder; null until the game has one.
         public string Status { get; set; }
         public DateTime UpdatedAt { get; set; }
+        // The hosted game between room lifetimes (RoomService.cs): its serialized state, event list and
+        // server custodian; null until a room first opens.
+        public string State { get; set; }
+        public string Events { get; set; }
+        public string Custodian { get; set; }
     }
 
     public class PasswordReset
@@ -262,6 +268,17 @@ namespace Server
             {
                 game.Status = status;
                 game.UpdatedAt = DateTime.UtcNow;
+                Save();
+            }
+        }
+
+        public void SaveGame(Game game, string state, string events, string custodian)
+        {
+            lock (data)
+            {
+                game.State = state;
+                game.Events = events;
+                game.Custodian = custodian;
                 Save();
             }
         }

@@ -19,12 +19,17 @@ namespace Precinct.Tests.Online {
 			Start();
 		}
 
-		void Start() {
+		public static int FreePort() {
 			var l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
 			int port = ((IPEndPoint)l.LocalEndpoint).Port;
 			l.Stop();
-			host = new Host(new Settings { Port = port, DataFile = dataFile });
+			return port;
+		}
+
+		void Start() {
+			int port = FreePort();
+			host = new Host(new Settings { Port = port, DataFile = dataFile, RoomPort = FreePort() });
 			Environment.SetEnvironmentVariable("PARSE_SERVER_URL", "http://127.0.0.1:" + port + "/");
 		}
 
