@@ -1,8 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Text = UnityEngine.UI.Text;
 
 using HardCore.Blackboard;
-using HardCore.ClientInterface;
 
 public class AccountDetails : MonoBehaviour
 {

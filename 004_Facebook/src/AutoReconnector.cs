@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using HardCore.Blackboard;
-using HardCore.ClientInterface;
 using Precinct;
 
 public class AutoReconnector : MonoBehaviour

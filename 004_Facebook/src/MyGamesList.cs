@@ -2,6 +2,7 @@ using UnityEngine;
 using Parse;
 using System.Collections.Generic;
 using HardCore;
+using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 
 public class MyGamesList : MonoBehaviour 

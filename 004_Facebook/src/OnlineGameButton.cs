@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Parse;
 using HardCore;
+using Debug = UnityEngine.Debug;
 
 public class OnlineGameButton : MonoBehaviour 
 {

@@ -1,3 +1,4 @@
+using GaldaTec.Core;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
 using System;
@@ -124,7 +125,7 @@ namespace GaldaTec.OnlineClientInterface
 		{
 			int lpi100 = (int) (float) (float) ((Query) client.DebugGetState ().state ["Global"]).First ().Get<Number> ("lastProcessedIndex");
 			string debugString = " >>>>>>>>>>>>>>>>>>>>>>>>SAVING LPI as  " + lpi100;
-			HardCore.Debug.Log(GaldaTec.Channel.OnlineClient, debugString);
+			HardCore.Debug.Log(Channel.OnlineClient, debugString);
 
 			return client.GetStateForLocalSave ();
 		}

@@ -2,7 +2,7 @@ using System;
 
 namespace GaldaTec.Core {
     /// <summary>
-    /// Debug channels of the rules engine and the cloud clients; each a single bit, so they combine with |.
+    /// Debug channels of the rules engine, the cloud clients and the online client; each a single bit, so they combine with |.
     /// </summary>
     [Flags]
     [HardCore.Channels]
@@ -11,5 +11,6 @@ namespace GaldaTec.Core {
         EVENTS = 1 << 1,
         ALWAYS = 1 << 2,
         Login = 1 << 3,
+        OnlineClient = 1 << 4,
     }
 }
