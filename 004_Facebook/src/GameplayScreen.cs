@@ -91,7 +91,7 @@ public class GameplayScreen : MonoBehaviour
         get
         {
             if (this.mayI == null)
-                this.mayI = GaldaTec.RulesEngine.HelperExtensions.FindFirstSceneObject<Precinct_UnityRender>().MayI;
+                this.mayI = HelperExtensions.FindFirstSceneObject<Precinct_UnityRender>().MayI;
 			return this.mayI;
         }
     }
