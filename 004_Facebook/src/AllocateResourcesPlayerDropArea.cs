@@ -9,9 +9,9 @@ using UnityEngine.UI;
 public class AllocateResourcesPlayerDropArea : MonoBehaviour, IDragDropTarget
 {
 	[SerializeField]
-	private GameObject highlight;
+	private GameObject highlight = null;
 	[SerializeField]
-	private Image portraitImage;
+	private Image portraitImage = null;
 
 	private Row player;
 	private bool isCurrentPlayer;

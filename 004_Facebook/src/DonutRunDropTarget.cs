@@ -9,9 +9,9 @@ using UnityEngine.UI;
 public class DonutRunDropTarget : MonoBehaviour, IDragDropTarget, IDragHighlightable
 {
 	[SerializeField]
-	private Image portraitImage;
+	private Image portraitImage = null;
 	[SerializeField]
-	private GameObject highlight;
+	private GameObject highlight = null;
 
 	private Row player;
 

@@ -6,7 +6,7 @@ using HardCore.Blackboard;
 public class OtherPlayersWidget : MonoBehaviour
 {
     [SerializeField]
-    private CharacterCardWidget characterCard;
+    private CharacterCardWidget characterCard = null;
 
     // A click opens that player's hand.
     public void OnClick(Row player, OtherPlayerButton button)

@@ -4,11 +4,11 @@
 /// </summary>
 public class PlayerSpecialSkillWidget : AbstractSkillWidget {
     [UnityEngine.SerializeField]
-    private UnityEngine.UI.Text countText;
+    private UnityEngine.UI.Text countText = null;
     [UnityEngine.SerializeField]
-    private UnityEngine.GameObject swatIcon;
+    private UnityEngine.GameObject swatIcon = null;
     [UnityEngine.SerializeField]
-    private UnityEngine.GameObject connectedIcon;
+    private UnityEngine.GameObject connectedIcon = null;
     private string counter = "SWAT";
     public override void Create(GaldaTec.RulesEngine.GameState state, HardCore.Blackboard.Row playerInfo) {
         System.Collections.Generic.List<HardCore.Blackboard.Text> skills = playerInfo.Get<HardCore.Blackboard.Group<HardCore.Blackboard.Text>>("skills");

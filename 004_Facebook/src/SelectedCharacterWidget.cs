@@ -8,11 +8,11 @@ using UnityEngine.EventSystems;
 public class SelectedCharacterWidget : MonoBehaviour, IDragDropTarget
 {
 	[SerializeField]
-	private RectTransform draggableSlot;
+	private RectTransform draggableSlot = null;
 	[SerializeField]
-	private UnityEngine.UI.Text nameText;
+	private UnityEngine.UI.Text nameText = null;
 	[SerializeField]
-	private GameObject selectedObject;
+	private GameObject selectedObject = null;
 
 	private DraggablePlayerWidget draggable;
 	private bool allowSelection;

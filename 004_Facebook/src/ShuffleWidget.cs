@@ -11,10 +11,10 @@ using UnityEngine;
 public class ShuffleWidget : MonoBehaviour
 {
     [SerializeField]
-    private GameObject cardPrefab;
+    private GameObject cardPrefab = null;
 
     [SerializeField]
-    private RectTransform layoutTransform;
+    private RectTransform layoutTransform = null;
 
     [SerializeField]
     private float layoutPadding = 100f;
