@@ -1,5 +1,4 @@
 using UnityEngine;
-using GaldaTec.Card;
 using GaldaTec.RulesEngine;
 using System;
 using System.Linq;

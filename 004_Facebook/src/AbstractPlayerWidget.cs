@@ -1,5 +1,6 @@
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

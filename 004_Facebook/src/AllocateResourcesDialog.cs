@@ -1,5 +1,6 @@
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using ReadRow = HardCore.Blackboard.ReadRow;
 using ReadGroup = HardCore.Blackboard.ReadGroup;
 using ReadBoard = HardCore.Blackboard.ReadBoard;

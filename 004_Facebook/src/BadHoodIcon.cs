@@ -2,7 +2,6 @@ using HardCore.Blackboard;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using GameStateExtensionMethods;
 
 /// <summary>
 /// Map marker for punks at one location; its sprite reflects the count, a gang or a murderer.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HardCore.Human;
 using System.Collections.Generic;
 using System.Linq;
 using HardCore.Blackboard;

@@ -1,6 +1,6 @@
-using Assets.HardCore.Blackboard;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using UnityEngine;
 using UnityEngine.UI;
 

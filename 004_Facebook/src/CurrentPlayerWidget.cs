@@ -1,5 +1,6 @@
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,7 +14,7 @@ public class CurrentPlayerWidget : AbstractPlayerWidget
     [SerializeField]
     private GameObject donutOrSkillHighlight = null;
     [SerializeField]
-    private Text nameText = null;
+    private UnityEngine.UI.Text nameText = null;
     [SerializeField]
     private PlayerSkillWidget investigateWidget = null;
     [SerializeField]

@@ -1,5 +1,6 @@
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using UnityEngine;
 using UnityEngine.UI;
 

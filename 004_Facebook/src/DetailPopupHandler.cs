@@ -1,5 +1,4 @@
 using GaldaTec.RulesEngine;
-using GaldaTec.Unity;
 using HardCore.Blackboard;
 using UnityEngine;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using UnityEngine;
 using UnityEngine.UI;
 

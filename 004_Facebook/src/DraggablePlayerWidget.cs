@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using HardCore.Common;
 
 public class DraggablePlayerWidget : DraggableWidget, IDragDropTarget
 {

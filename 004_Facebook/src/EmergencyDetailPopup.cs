@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using GaldaTec.DebugTools;
 using HardCore.Blackboard;
 using GaldaTec.RulesEngine;
 

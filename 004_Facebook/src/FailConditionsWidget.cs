@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
-using GaldaTec.DebugTools;
 
 /// <summary>
 /// Shows the crime level and the days remaining.

@@ -1,5 +1,4 @@
 using System.Collections;
-using GaldaTec.UI.Hal2;
 using GaldaTec.RulesEngine;
 using UnityEngine;
 using UnityEngine.UI;

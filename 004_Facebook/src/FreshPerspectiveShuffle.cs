@@ -113,7 +113,7 @@ public class FreshPerspectiveShuffle : MonoBehaviour
 
         int fakeCardCount = 0;
 
-        InvestigationDeck investigationDeck = GaldaTec.UI.UI.Instance.Assets.GetInvestigationDeck(perspectiveDeck);
+        InvestigationDeck investigationDeck = UI.Instance.Assets.GetInvestigationDeck(perspectiveDeck);
 
         for (int i = 0; i < indices.Count; i++)
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GaldaTec.RulesEngine;
-using GaldaTec.DebugTools;
 using System.Linq;
 using HardCore.Blackboard;
 /// <summary>

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SimpleDI;
 using GaldaTec.RulesEngine;
-using GaldaTec.RulesEngine.Actions;
 using Precinct;
-using Precinct.Progression;
 using HardCore.Blackboard;
-using HardCore.HID;
-using HardCore.KeyValue;
+using Text = HardCore.Blackboard.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,7 +34,7 @@ public class GameplayScreen : MonoBehaviour
     [SerializeField]
     private RectTransform phaseTargetRect = null;
     [SerializeField]
-    private Text phaseText = null;
+    private UnityEngine.UI.Text phaseText = null;
 
     [SerializeField]
     private AllPlayersWidget allPlayersWidget = null;
@@ -68,7 +64,7 @@ public class GameplayScreen : MonoBehaviour
     [Header("Invitation Code")]
     private GameObject inviteCodeObject = null;
     [SerializeField]
-    private Text inviteCodeText = null;
+    private UnityEngine.UI.Text inviteCodeText = null;
 
     /// <summary>
     /// Resolved lazily through the MayI property; never read this field directly.

@@ -6,8 +6,6 @@ using GaldaTec.RulesEngine;
 using UnityEngine;
 using UnityEngine.Events;
 
-using GaldaTec.UI;
-
 /// <summary>
 /// Like the fresh-perspective shuffle, but shows two peeked cards and sets a title from a
 /// per-context lookup.
@@ -140,7 +138,7 @@ public class GutFeelingShuffle : MonoBehaviour
         indices.Reverse();
         oldIndices.Reverse();
 
-        InvestigationDeck investigationDeck = GaldaTec.UI.UI.Instance.Assets.GetInvestigationDeck(peekDeck);
+        InvestigationDeck investigationDeck = UI.Instance.Assets.GetInvestigationDeck(peekDeck);
 
         for (int i = 0; i < indices.Count; i++)
         {

@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using Prime31;
 using System;
 using System.Linq;
 using System.Collections;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GaldaTec.Interface;
 using GaldaTec.RulesEngine;
 using HardCore;
 using HardCore.Blackboard;

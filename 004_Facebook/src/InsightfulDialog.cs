@@ -1,4 +1,3 @@
-using GaldaTec.UI.Hal2;
 using GaldaTec.RulesEngine;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using GaldaTec.Interface;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using HardCore.Blackboard;
-using GaldaTec.UI;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
@@ -30,7 +29,7 @@ public class InvestigationDeckWidget : MonoBehaviour
 
     public void BuildDeck(string target)
     {
-        UnityGameState state = GaldaTec.UI.UI.Instance.GameState;
+        UnityGameState state = UI.Instance.GameState;
         string currentCards = (string)state.CurrentState.state["game"].First().Get<HardCore.Blackboard.Text>("knownCards_" + target);
         BuildDeck(target, currentCards);
     }
@@ -84,7 +83,7 @@ public class InvestigationDeckWidget : MonoBehaviour
 
     private void AddKnownCard(string target, int index)
     {
-        var data = GaldaTec.UI.UI.Instance.Assets.GetInvestigationDeck(target);
+        var data = UI.Instance.Assets.GetInvestigationDeck(target);
         InvestigationCard cardInfo = data.GetInvestigationCard(index);
         Sprite newSprite = null;
         // Cards with no asset entry show the deck's unfound-card sprite.

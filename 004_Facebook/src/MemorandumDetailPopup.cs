@@ -1,5 +1,4 @@
 using UnityEngine;
-using GaldaTec.DebugTools;
 using HardCore.Blackboard;
 using GaldaTec.RulesEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GaldaTec.RulesEngine;
-using UIExtensions;
 using HardCore.Blackboard;
 using Text = HardCore.Blackboard.Text;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HardCore.Blackboard;
-using UIExtensions;
 using Text = HardCore.Blackboard.Text;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using HardCore.Blackboard;
 using GaldaTec.RulesEngine;
 using Text = HardCore.Blackboard.Text;
-using UIExtensions;
 
 /// <summary>
 /// Slots are fixed in the prefab. Players beyond the slot count are not shown, and spare slots are

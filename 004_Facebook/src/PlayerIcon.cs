@@ -1,5 +1,4 @@
 using UnityEngine;
-using GaldaTec.Interface;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
 

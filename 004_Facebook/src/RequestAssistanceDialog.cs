@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using GaldaTec;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using System.Collections.Generic;
 
 public class RequestAssistanceDialog : AbstractModalDialog

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GaldaTec.Interface;
 using UnityEngine;
 
 /// <summary>

@@ -5,8 +5,6 @@ using System.Reflection;
 using UnityEngine;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
-using HardCore.Extensions;
-using HardCore.StaticData;
 using HardCore.Unity;
 
 [Serializable]

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using HardCore.Blackboard;
+using Text = HardCore.Blackboard.Text;
 using GaldaTec.RulesEngine;
 
 

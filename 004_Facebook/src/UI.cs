@@ -1,10 +1,6 @@
-using SimpleDI;
 using GaldaTec.RulesEngine;
-using GaldaTec.RulesEngine.Actions;
 using Precinct;
-using Precinct.Progression;
 using HardCore.Blackboard;
-using HardCore.KeyValue;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 
 using HardCore;
-using HardCore.UI;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
