@@ -282,12 +282,12 @@ public class BustPunksDialog : AbstractMainDialog
                 break;
 
             case "REQUEST_ASSISTANCE_CARD":
-            case "COMMIT_REDIRECT_TRAFFIC":
+            case "COMMIT_REDIRECT_TRAFFIC_CARD":
                 PlayAudio(commitCardId);
                 break;
 
             case "UNCOMMIT_ASSISTANCE_CARD":
-            case "UNCOMMIT_REDIRECT_TRAFFIC":
+            case "UNCOMMIT_REDIRECT_TRAFFIC_CARD":
                 PlayAudio(uncommitCardId);
                 break;
 

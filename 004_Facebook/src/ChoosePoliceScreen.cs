@@ -206,7 +206,7 @@ public class ChoosePoliceScreen : AbstractScreen {
                 AudioController.Play(unchooseAudioId);
                 break;
 
-            case "phase":
+            case "PHASE":
                 // Only a well-formed two-token phase event that leaves choosePolice hides the
                 // screen.
                 if (tokens.Length == 2 && tokens[1] != "choosePolice")

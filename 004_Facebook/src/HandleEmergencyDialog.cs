@@ -256,13 +256,13 @@ public class HandleEmergencyDialog : AbstractMainDialog
         }
 
         case "REQUEST_ASSISTANCE_CARD":
-        case "COMMIT_REDIRECT_TRAFFIC":
+        case "COMMIT_REDIRECT_TRAFFIC_CARD":
         {
             PlayAudio(commitCardId);
             break;
         }
         case "UNCOMMIT_ASSISTANCE_CARD":
-        case "UNCOMMIT_REDIRECT_TRAFFIC":
+        case "UNCOMMIT_REDIRECT_TRAFFIC_CARD":
         {
             PlayAudio(uncommitCardId);
             break;

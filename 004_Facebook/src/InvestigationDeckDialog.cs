@@ -146,12 +146,12 @@ public class InvestigationDeckDialog : AbstractMainDialog
                 break;
 
             case "REQUEST_ASSISTANCE_CARD":
-            case "COMMIT_REDIRECT_TRAFFIC":
+            case "COMMIT_REDIRECT_TRAFFIC_CARD":
                 PlayAudio(commitCardId);
                 break;
 
             case "UNCOMMIT_ASSISTANCE_CARD":
-            case "UNCOMMIT_REDIRECT_TRAFFIC":
+            case "UNCOMMIT_REDIRECT_TRAFFIC_CARD":
                 PlayAudio(uncommitCardId);
                 break;
 
@@ -422,7 +422,7 @@ public class InvestigationDeckDialog : AbstractMainDialog
         Row currentPlayer = game.Get<Row>("currentPlayer");
 
         int level = Helpers.GetPlayerSkill(currentPlayer, "skill_investigate");
-        RectTransform rt = AddPlayer(currentPlayer, "clue", level);
+        RectTransform rt = AddPlayer(currentPlayer, "clue", level, true);
         rt.SetParent(dropTarget.ContentTransform, false);
         if ((string)currentPlayer.Get<Text>("car") == "unmarked")
         {
@@ -440,7 +440,7 @@ public class InvestigationDeckDialog : AbstractMainDialog
             // Only players on the current player's street join the investigation.
             if (playerStreet == currentStreet)
             {
-                rt = AddPlayer(row, "clue");
+                rt = AddPlayer(row, "clue", 1, false);
                 rt.SetParent(dropTarget.ContentTransform, false);
             }
         }

@@ -77,12 +77,12 @@ public class UI : MonoBehaviour
     /// </summary>
     public Vector2 DrawnEventCardPosition
     {
-        get { return this.RectTransform.GetLocalPointInRectangle(drawnEventCardTransform); }
+        get { return drawnEventCardTransform.GetLocalPointInRectangle(this.RectTransform); }
     }
 
     public Vector2 DrawnPoliceCardPosition
     {
-        get { return this.RectTransform.GetLocalPointInRectangle(drawnPoliceCardTransform); }
+        get { return drawnPoliceCardTransform.GetLocalPointInRectangle(this.RectTransform); }
     }
 
     public RectTransform OpenPlayerHandTransform { get { return this.openPlayerHandTransform; } }
