@@ -1,10 +1,6 @@
-using SimpleDI;
 using GaldaTec.RulesEngine;
-using GaldaTec.RulesEngine.Actions;
 using Precinct;
-using Precinct.Progression;
 using HardCore.Blackboard;
-using HardCore.KeyValue;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -81,12 +77,12 @@ public class UI : MonoBehaviour
     /// </summary>
     public Vector2 DrawnEventCardPosition
     {
-        get { return this.RectTransform.GetLocalPointInRectangle(drawnEventCardTransform); }
+        get { return drawnEventCardTransform.GetLocalPointInRectangle(this.RectTransform); }
     }
 
     public Vector2 DrawnPoliceCardPosition
     {
-        get { return this.RectTransform.GetLocalPointInRectangle(drawnPoliceCardTransform); }
+        get { return drawnPoliceCardTransform.GetLocalPointInRectangle(this.RectTransform); }
     }
 
     public RectTransform OpenPlayerHandTransform { get { return this.openPlayerHandTransform; } }
