@@ -132,6 +132,7 @@ namespace UnityEngine
             return file == null ? null : new TextAsset { name = name, text = File.ReadAllText(file) };
         }
         public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.Find(type, true).ToArray(); }
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Engine.Find(typeof(T), true).OfType<T>().ToArray(); }
         public static void UnloadUnusedAssets() { }
     }
 
