@@ -50,12 +50,13 @@ public class DraggableBobbleheadWidget : DraggableCloneWidget {
 			return;
 		}
 
-		// The light goes out with the drop; the picked movement is then given to the game state.
+		// The movement is picked again while its bucket is still lit, which the game state takes as
+		// the choice; then the light goes out with the drop.
 		var bucket = lastTargettedBucket;
 		lastTargettedBucket = null;
-		bucket.Targetted = false;
 		if (showMovementOnClick) {
 			UI.Instance.GameState.MovementSelected(bucket.name, true);
 		}
+		bucket.Targetted = false;
 	}
 }

@@ -14,7 +14,8 @@ namespace Precinct.Tests.Scene {
 
 		/// <summary>
 		/// The UI root with its UnityGameState and a GameplayScreen whose handlers have no dialogs open,
-		/// and the debug render that the screen's MayI comes from; an offline game with its police chosen.
+		/// and the debug render that the screen's MayI comes from; an offline game with its police chosen,
+		/// whose state the scene shows.
 		/// </summary>
 		public UnityGameStateTests() {
 			UnityEngineHost.Engine.Reset();
@@ -31,12 +32,14 @@ namespace Precinct.Tests.Scene {
 			var ui = root.AddComponent<UI>();
 			Set(ui, "gameplayScreen", screen);
 			Set(ui, "unityGameState", scene);
+			Set(ui, "flowMan", gameplay.AddComponent<FlowMan>());
 			new GameObject("Render").AddComponent<Precinct_UnityRender>().Init();
 
 			game.Client.Init(OfflineGame.Config);
 			foreach(string c in new[] { "CHOOSE_POLICE\\player1\\Horace Sears", "CHOOSE_POLICE\\player2\\Gloria Odell", "CHOOSE_POLICE\\player3\\Yvonne Pierce" })
 				game.Send(c);
 			scene.YourTeamIs("ALL");
+			UnityGameStateEventTests.ShowState(scene, game.Render.State);
 		}
 
 		static void Set(object target, string field, object value) {
@@ -58,7 +61,9 @@ namespace Precinct.Tests.Scene {
 			Assert.Equal(new[] { "PHASE\\premoveSkills", "PHASE\\move" }, Frame());
 			Assert.Empty(Frame());
 			Assert.Same(game.Render.State, scene.MostRecentState);
-			Assert.Same(game.Render.State, scene.CurrentState);
+			Assert.NotEqual(OfflineGame.Fingerprint(game.Render.State), OfflineGame.Fingerprint(scene.CurrentState));
+			UnityEngineHost.Engine.Frame();
+			Assert.Equal(OfflineGame.Fingerprint(game.Render.State), OfflineGame.Fingerprint(scene.CurrentState));
 			Assert.True(screen.PleaseMayI("MOVE\\colfax2"));
 			Assert.False(screen.PleaseMayI("DRAW_EXTRA_CARD"));
 		}
