@@ -641,7 +641,7 @@ class Debug_UnityRenderer
 					"5 Hood",
 					"6 Hood",
 					"Police Station",
-					"Stickel",
+					"stickel",
 					"3n",
 					"colfax1",
 					"colfax2" } ;

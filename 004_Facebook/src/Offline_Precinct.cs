@@ -40,8 +40,8 @@ public class Offline_Precinct : MonoBehaviour
 	
 	public void Save()
 	{
-		var gameState = game.GetCurrentState() as GameState;
-		// Nothing is written if the current state is not a GameState.
+		var gameState = game?.GetCurrentState() as GameState;
+		// Nothing is written without a game, or if the current state is not a GameState.
 		if (gameState == null)
 		{
 			return;

@@ -153,7 +153,7 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
         // Commands from the debug buttons take priority; the scene is asked only when the debug
         // view has none.
         string com = debugRender.GetCommand ();
-        if (com == null) {
+        if (com == null && UnityState != null) {
             com = UnityState.GetCommand ();
         }
         return com;
@@ -177,9 +177,9 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
 
     public void YourTeamIs (string team) {
         Debug.Log ("YourTeamIs:"+team);        
-        // Unlike the other calls, this one has no null check, so a missing UnityGameState throws
-        // here before the stored state is applied.
-        UnityState.YourTeamIs (team);
+        if (UnityState != null) {
+            UnityState.YourTeamIs (team);
+        }
         debugRender.YourTeamIs (team);
         if (storedInitialState != null) {
             if (UnityState != null) {

@@ -126,6 +126,13 @@ namespace GaldaTec
             // Sends only events after the client's cursor, so each event is shown once; the cursor
             // must not be reset between commands.
             string sendStr = server.SerializeSomeEvents(lastProcessedEvent);
+            // With no events to send (a refused command in a fresh game) or events already pruned,
+            // the answer is "NEED_FULL_STATE": the client takes the full state instead.
+            if (sendStr == "NEED_FULL_STATE")
+            {
+                _ClientFullUpdate(server.FullUpdate(-1));
+                return;
+            }
             _ClientReceiveEvents(sendStr);
         }
 

@@ -1,6 +1,6 @@
 // Stands in for Unity's UnityEngine.Events (UnityEvent, UnityAction), UnityEngine.EventSystems (pointer and drag
-// handlers, EventSystem) and UnityEngine.UI (uGUI components). Events really call their listeners and toggles
-// tell their group; widgets hold their values and draw nothing.
+// handlers, EventSystem) and UnityEngine.UI (uGUI components). Events really call their listeners; toggles tell
+// their group and their value-changed listeners; widgets hold their values and draw nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -123,6 +123,8 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         bool on;
         ToggleGroup toggleGroup;
         public ToggleGroup group
@@ -139,6 +141,7 @@ namespace UnityEngine.UI
                 if (!value && toggleGroup != null && !toggleGroup.allowSwitchOff && !toggleGroup.OthersOn(this)) return;
                 on = value;
                 if (on && toggleGroup != null) toggleGroup.TurnOthersOff(this);
+                onValueChanged.Invoke(on);
             }
         }
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive()) isOn = !isOn; }
