@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngineHost;
 
 namespace PrecinctPlayer
@@ -29,6 +30,7 @@ namespace PrecinctPlayer
                 // Like a Unity player, the game's log goes to a file.
                 Engine.Log = logFile;
                 Scene.Build();
+                Console.WriteLine("Input: a button number, Object.Method args, click Name, or quit (README.md, Start).");
                 var seen = new Dictionary<string, string>();
                 Scene.Settle();
                 Print(seen);
@@ -53,14 +55,18 @@ namespace PrecinctPlayer
         /// <summary>Prints each part of the view that changed since it was last printed; of the event queue, only the new events.</summary>
         static void Print(Dictionary<string, string> seen)
         {
-            foreach (var part in Scene.View())
+            var view = Scene.View();
+            // A part that went away is printed again when it comes back.
+            foreach (string gone in seen.Keys.Where(k => !view.Any(p => p.Key == k)).ToList())
+                seen.Remove(gone);
+            foreach (var part in view)
             {
                 seen.TryGetValue(part.Key, out string before);
                 if (part.Value == (before ?? ""))
                     continue;
                 seen[part.Key] = part.Value;
                 string text = part.Key == "events" && before != null && part.Value.StartsWith(before + "\n") ? part.Value.Substring(before.Length + 1) : part.Value;
-                Console.WriteLine("-- " + part.Key + (text.Contains("\n") ? ":\n" : ": ") + text);
+                Console.WriteLine("-- " + part.Key + (text.Contains("\n") ? ":\n" : ": ") + (text.Length > 0 ? text : "(none)"));
             }
         }
     }

@@ -279,7 +279,7 @@ namespace PrecinctPlayer
         /// <summary>
         /// What the player sees, by part: "screen" and "popup" (the ones shown), each script on them that shows
         /// texts, inputs or toggles (as Type, or Type[i] when there are several), then what the IMGUI code drew:
-        /// "board" (labels), "events" (boxes) and "buttons" (numbered).
+        /// "board" (labels), "events" (boxes) and "buttons" (numbered). Parts that show nothing are left out.
         /// </summary>
         public static List<KeyValuePair<string, string>> View()
         {
@@ -300,7 +300,7 @@ namespace PrecinctPlayer
             view.Add(Part("board", string.Join("\n", Engine.Drawn.Where(d => d.Kind == "Label" && d.Text.Length > 0).Select(d => d.Text.TrimEnd()))));
             view.Add(Part("events", string.Join("\n", Engine.Drawn.Where(d => d.Kind == "Box" && d.Text.Length > 0).Select(d => d.Text))));
             view.Add(Part("buttons", string.Join("\n", Engine.Drawn.Where(d => d.Number > 0).Select(d => d.ToString()))));
-            return view;
+            return view.Where(p => p.Value.Length > 0 || p.Key == "screen" || p.Key == "popup").ToList();
         }
 
         static KeyValuePair<string, string> Part(string name, string text) { return new KeyValuePair<string, string>(name, text); }

@@ -90,6 +90,16 @@ namespace Precinct.Tests.Rules {
 		}
 
 		[Fact]
+		public void RefusedRequestInAFreshGameBringsTheFullState() {
+			var g = new OfflineGame();
+			g.Client.Init(OfflineGame.Config);
+			// BEGIN_GAME is refused before the police are chosen, and the server has no events yet to send.
+			Assert.Empty(g.Send("BEGIN_GAME"));
+			Assert.Equal("choosePolice", g.Phase);
+			Assert.Contains("SET_POLICE\\player1\\Horace Sears", g.Send(ChoosePolice[0]));
+		}
+
+		[Fact]
 		public void BadConfigWritesErrorAndNoGame() {
 			foreach(string config in new[] { "3~Game~x~15~1~8~2~False~patrol_officer", "3~Game~7~15~1~8~2~False~general", "3~Game" }) {
 				var server = new ServerGame(new Precinct_EventProcessor(), OfflineGame.GameData, new Precinct_Init(), null);
