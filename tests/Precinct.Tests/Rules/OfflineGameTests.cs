@@ -90,7 +90,7 @@ namespace Precinct.Tests.Rules {
 		}
 
 		[Fact]
-		public void RefusedRequestInAFreshGameBringsTheFullState() {
+		public void RefusedRequestInAFreshGameLeavesItAsItWas() {
 			var g = new OfflineGame();
 			g.Client.Init(OfflineGame.Config);
 			// BEGIN_GAME is refused before the police are chosen, and the server has no events yet to send.
