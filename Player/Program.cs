@@ -30,7 +30,7 @@ namespace PrecinctPlayer
                 // Like a Unity player, the game's log goes to a file.
                 Engine.Log = logFile;
                 Scene.Build();
-                Console.WriteLine("Input: a button number, Object.Method args, click Name, or quit (README.md, Start).");
+                Console.WriteLine("Input: a button number, Object.Method args, click Name, type Field text, or quit (README.md, Start).");
                 var seen = new Dictionary<string, string>();
                 Scene.Settle();
                 Print(seen);

@@ -165,7 +165,8 @@ namespace PrecinctPlayer
 
         /// <summary>
         /// Runs one console line and answers null, or why nothing was done. A number clicks that IMGUI button;
-        /// "click Name" clicks a uGUI control (a toggle); "Object.Method args" calls the public method the
+        /// "click Name" clicks a uGUI control (a toggle); "type Field text" types text into an input field
+        /// as the player would, ending the edit; "Object.Method args" calls the public method the
         /// scene's UI would call on Object (a GameObject name or component type name, Object[i] for the i-th
         /// of several); "quit" quits as Application.Quit does. An empty line only lets frames run.
         /// </summary>
@@ -194,9 +195,19 @@ namespace PrecinctPlayer
                     h.OnPointerClick(new PointerEventData(null));
                 return handlers.Length > 0 ? null : "nothing to click called " + line.Substring(6).Trim();
             }
+            if (line.StartsWith("type "))
+            {
+                string[] parts = line.Substring(5).Trim().Split(new[] { ' ' }, 2);
+                var field = Named(parts[0]).Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f);
+                if (!field)
+                    return "no input field called " + parts[0];
+                field.text = parts.Length > 1 ? parts[1] : "";
+                field.onEndEdit.Invoke(field.text);
+                return null;
+            }
             var m = call.Match(line);
             if (!m.Success)
-                return "not understood: type a button number, Object.Method args, click Name or quit";
+                return "not understood: type a button number, Object.Method args, click Name, type Field text or quit";
             string name = m.Groups["object"].Value;
             var found = Named(name);
             int index = m.Groups["index"].Success ? int.Parse(m.Groups["index"].Value) : 0;

@@ -28,7 +28,7 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        internal void Invoke(T0 arg0) { foreach (var call in calls.ToList()) call(arg0); }
+        public void Invoke(T0 arg0) { foreach (var call in calls.ToList()) call(arg0); }
     }
 }
 
