@@ -62,12 +62,23 @@ namespace PrecinctPlayer
             fileList.FlowMan = flowMan;
             Blank(fileList, fileList.gameObject);
             var render = Child<Precinct_UnityRender>(screenMan.Screen_Gameplay);
+            Blank(Child<InviteCodeDisplay>(screenMan.Screen_Gameplay), screenMan.Screen_Gameplay);
+            var account = Child<AccountDetails>(popupMan.Popup_CreateAccountDetails);
+            Blank(account, account.gameObject);
+            account.createButton.onClick.AddListener(flowMan.Button_CreateNewAccountDetailsAreConfirmed);
             var signIn = Child<SignInValues>(screenMan.Screen_SignIn);
+            // The display name the new account gets is the one the account details popup asks for.
+            signIn.displayName = account.userNameField;
             Blank(signIn, signIn.gameObject);
             var invite = Child<InviteValues>(screenMan.Screen_Invitation);
             Blank(invite, invite.gameObject);
-            var account = Child<AccountDetails>(popupMan.Popup_CreateAccountDetails);
-            Blank(account, account.gameObject);
+            var myGames = Child<MyGamesList>(screenMan.Screen_ChooseOnlineGame);
+            var onlineEntry = Child<OnlineGameButton>(prefabs);
+            Blank(onlineEntry, onlineEntry.gameObject);
+            myGames.GamePrefab = onlineEntry.gameObject;
+            myGames.ParseInterface = parse;
+            myGames.FlowMan = flowMan;
+            Blank(myGames, myGames.gameObject);
 
             Set(ui, "flowMan", flowMan);
             Set(ui, "screenMan", screenMan);
@@ -76,6 +87,7 @@ namespace PrecinctPlayer
             flowMan.PopupMan = popupMan;
             flowMan.VersionChecker = versionChecker;
             flowMan.KeepMeSignedInToggle = Child<Toggle>(screenMan.Screen_SignIn, "KeepMeSignedInToggle");
+            flowMan.KeepMeSignedInToggle.onValueChanged.AddListener(on => flowMan.ToggleKeepMeSignedIn());
             flowMan.offlineGame = offline;
             flowMan.onlineGame = online;
             flowMan.render = render;
@@ -88,6 +100,7 @@ namespace PrecinctPlayer
             offline.initOfflineFileList = fileList;
             online.render = render;
             online.FlowMan = flowMan;
+            online.PhotonServer = Child<PhotonServerAddress>(online.gameObject); // Cloud: the PHOTON_SERVER setting
             // Last, so that its buttons are numbered after the debug board's.
             Root<HardCoreFailureDisplay>(roots);
 
@@ -271,21 +284,33 @@ namespace PrecinctPlayer
 
         static object Convert(string word, Type type)
         {
+            if (type == typeof(GameObject))
+                return Named(word).First(); // a scene object the UI event names, e.g. FEScreenMan.SetScreen Screen_Invitation
             return type.IsEnum ? Enum.Parse(type, word, true) : System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Runs frames until what the player sees has stayed the same for a few frames, or the player quit.</summary>
+        /// <summary>What the game shows while it waits for a server.</summary>
+        static readonly string[] waiting = { "Popup_OnlineVersionVerification", "Popup_SigningIn", "Popup_CreatingGame", "Popup_AcceptingInvite", "Popup_Connecting", "Popup_Loading", "RefreshingObject" };
+
+        /// <summary>
+        /// Runs frames until what the player sees has stayed the same for a few frames, or the player quit. While the
+        /// game shows that it waits for a server, frames pass in real time (30 a second) until that goes.
+        /// </summary>
         public static void Settle(int quietFrames = 5, int mostFrames = 1000)
         {
             string last = string.Join("\n", View().Select(p => p.Value));
-            for (int i = 0, quiet = 0; i < mostFrames && quiet < quietFrames && !Engine.HasQuit; i++)
+            for (int i = 0, quiet = 0; i < mostFrames && (quiet < quietFrames || Waiting()) && !Engine.HasQuit; i++)
             {
+                if (Waiting())
+                    System.Threading.Thread.Sleep(33);
                 Engine.Frame();
                 string now = Engine.HasQuit ? last : string.Join("\n", View().Select(p => p.Value));
                 quiet = now == last ? quiet + 1 : 0;
                 last = now;
             }
         }
+
+        static bool Waiting() { return waiting.Any(name => Named(name).Any(g => g.activeInHierarchy)); }
 
         /// <summary>
         /// What the player sees, by part: "screen" and "popup" (the ones shown), each script on them that shows

@@ -62,8 +62,8 @@ namespace Precinct.Tests.Online {
 		}
 
 		void Start() {
-			roomPort = ServerTests.FreePort();
-			host = new Host(new Settings { Port = ServerTests.FreePort(), RoomPort = roomPort, DataFile = dataFile });
+			roomPort = TestServer.FreePort();
+			host = new Host(new Settings { Port = TestServer.FreePort(), RoomPort = roomPort, DataFile = dataFile });
 		}
 
 		public void Dispose() {
