@@ -56,9 +56,10 @@ namespace PrecinctPlayer
         static void Print(Dictionary<string, string> seen)
         {
             var view = Scene.View();
-            // A part that went away is printed again when it comes back.
-            foreach (string gone in seen.Keys.Where(k => !view.Any(p => p.Key == k)).ToList())
-                seen.Remove(gone);
+            // Parts that went away are named as gone, and printed again when they come back.
+            var gone = seen.Keys.Where(k => !view.Any(p => p.Key == k)).ToList();
+            foreach (string part in gone)
+                seen.Remove(part);
             foreach (var part in view)
             {
                 seen.TryGetValue(part.Key, out string before);
@@ -68,6 +69,8 @@ namespace PrecinctPlayer
                 string text = part.Key == "events" && before != null && part.Value.StartsWith(before + "\n") ? part.Value.Substring(before.Length + 1) : part.Value;
                 Console.WriteLine("-- " + part.Key + (text.Contains("\n") ? ":\n" : ": ") + (text.Length > 0 ? text : "(none)"));
             }
+            if (gone.Count > 0)
+                Console.WriteLine("-- gone: " + string.Join(" ", gone));
         }
     }
 }

@@ -62,7 +62,9 @@ namespace PrecinctPlayer
             fileList.FlowMan = flowMan;
             Blank(fileList, fileList.gameObject);
             var render = Child<Precinct_UnityRender>(screenMan.Screen_Gameplay);
-            Blank(Child<InviteCodeDisplay>(screenMan.Screen_Gameplay), screenMan.Screen_Gameplay);
+            var inviteCode = Child<InviteCodeDisplay>(screenMan.Screen_Gameplay);
+            Blank(inviteCode, inviteCode.gameObject, "displayText");
+            inviteCode.displayText = Child<Text>(inviteCode.displayObject, "displayText");
             var account = Child<AccountDetails>(popupMan.Popup_CreateAccountDetails);
             Blank(account, account.gameObject);
             account.createButton.onClick.AddListener(flowMan.Button_CreateNewAccountDetailsAreConfirmed);
@@ -356,7 +358,7 @@ namespace PrecinctPlayer
             foreach (var f in b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 object v = f.GetValue(b);
-                string text = v is Text t && t ? t.text : v is InputField i && i ? i.text
+                string text = v is Text t && t && t.gameObject.activeInHierarchy ? t.text : v is InputField i && i ? i.text
                     : v is ToggleGroup g && g ? string.Join(",", Resources.FindObjectsOfTypeAll<Toggle>().Where(x => x.group == g && x.isOn).Select(x => x.name))
                     : null;
                 if (text != null)

@@ -143,7 +143,7 @@ namespace Precinct.Tests.Online {
 			SignIn("cy@example.com");
 			Do("FEScreenMan.SetScreen Screen_Invitation", "type invite NOSUCH", "FlowMan.JoinGame");
 			Assert.Equal("Popup_AcceptInviteFail", Part("popup"));
-			Do("FlowMan.Button_CancelSignIn", "type invite " + game.Code, "FlowMan.JoinGame");
+			Do("FlowMan.Button_CancelCreateGame", "type invite " + game.Code, "FlowMan.JoinGame");
 			Assert.Equal("Popup_AcceptInviteFull", Part("popup"));
 		}
 
