@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -9,11 +7,7 @@ namespace Precinct.Tests.Online {
 	public class VersionCheckTests {
 		[Fact]
 		public void WithNoServerTheVersionCheckFailsWithoutAVersion() {
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			Environment.SetEnvironmentVariable("VERSION_SERVER_URL", "http://127.0.0.1:" + port + "/");
+			Environment.SetEnvironmentVariable("VERSION_SERVER_URL", "http://127.0.0.1:" + TestServer.FreePort() + "/");
 			try {
 				var checker = new GameObject("Version").AddComponent<HardCoreVersionChecker>();
 				checker.FindVersion();
