@@ -1,6 +1,7 @@
 // Stand-in for the Parse back end: answers the Parse client stand-in (stubs/Parse/ParseTransport.cs)
 // over HTTP on 127.0.0.1. Each call is a POST of JSON arguments to a path; the answer is
-// {"result": …} or {"code": "<ParseException.ErrorCode name>", "error": "…"}. The signed-in user
+// {"result": …} or {"code": "<ParseException.ErrorCode name>", "error": "…"}; but "version" answers the
+// bare online version number, as HardCoreVersionChecker reads it. The signed-in user
 // comes from the Session-Token header. Objects carry "className" (users "_User"), "objectId" and
 // "updatedAt"; a game's seats player0..5 are _User pointers.
 using System;
@@ -53,13 +54,14 @@ namespace Server
 
         void Answer(HttpListenerContext context)
         {
-            JsonObject answer;
+            JsonNode answer;
             try
             {
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 JsonElement args = JsonDocument.Parse(body.Length == 0 ? "{}" : body).RootElement;
                 string path = context.Request.Url.AbsolutePath.Trim('/');
-                answer = new JsonObject { ["result"] = Call(path, args, context.Request.Headers["Session-Token"]) };
+                JsonNode result = Call(path, args, context.Request.Headers["Session-Token"]);
+                answer = path == "version" ? result : new JsonObject { ["result"] = result };
             }
             catch (Exception e) when (e is RegistryException || e is JsonException)
             {
@@ -107,7 +109,7 @@ namespace Server
                     return registry.AcceptInvite(registry.UserOfSession(token), Str(args, "licensePlate")).Code;
                 case "functions/GetMyOnlineGames":
                     return new JsonArray(registry.GamesOf(registry.UserOfSession(token)).Select(GameJson).ToArray());
-                case "functions/GetVersion":
+                case "version":
                     return onlineVersion;
                 default:
                     throw new RegistryException(RegistryException.Reason.BadRequest, "Nothing is served at " + path);

@@ -6,8 +6,8 @@
 // logout, requestPasswordReset, facebookLogin, classes/_User and the cloud functions
 // functions/CreateOnlineGame, functions/AcceptInvite, functions/GetMyOnlineGames.
 // The brainCloud back end (BrainCloudService.cs) answers at http://127.0.0.1:<port>/braincloud/.
-// The online version number is served at functions/GetVersion: {"result": N} (any method, no session
-// needed; through the Parse stand-in ParseCloud.CallFunctionAsync<long>("GetVersion", …)).
+// The online version number is served bare at /version (any method, no session needed), where
+// HardCoreVersionChecker asks VERSION_SERVER_URL + "version".
 // The room server (RoomService.cs) that the Photon stand-in talks to listens on 127.0.0.1:<room port>
 // (--room-port N or ROOM_PORT, default 5055, as the client's PHOTON_SERVER default).
 // In-process (tests): using (var host = new Host(new Settings { Port = p, DataFile = f })) { … }
