@@ -76,6 +76,7 @@ namespace PrecinctPlayer
             flowMan.PopupMan = popupMan;
             flowMan.VersionChecker = versionChecker;
             flowMan.KeepMeSignedInToggle = Child<Toggle>(screenMan.Screen_SignIn, "KeepMeSignedInToggle");
+            flowMan.KeepMeSignedInToggle.onValueChanged.AddListener(on => flowMan.ToggleKeepMeSignedIn());
             flowMan.offlineGame = offline;
             flowMan.onlineGame = online;
             flowMan.render = render;
@@ -84,6 +85,7 @@ namespace PrecinctPlayer
             flowMan.AccountDetails = account;
             flowMan.SignInValues = signIn;
             flowMan.ParseInterface = parse;
+            flowMan.gameObject.AddComponent<FacebookBehaviour>(); // FlowMan's GetComponent finds it
             offline.render = render;
             offline.initOfflineFileList = fileList;
             online.render = render;
