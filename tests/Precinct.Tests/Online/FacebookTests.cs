@@ -143,7 +143,7 @@ namespace Precinct.Tests.Online {
 		}
 
 		[Fact]
-		public void WhenTheServerRefusesTheFacebookSignInTheCreateAccountPopupShows() {
+		public void WithTheServerGoneTheFacebookSignInFailsToTheCreateAccountPopup() {
 			Do("FlowMan.ClickedOnlineGame");
 			Screen("Screen_SignIn");
 			host.Dispose();
