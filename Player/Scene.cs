@@ -98,6 +98,7 @@ namespace PrecinctPlayer
             flowMan.AccountDetails = account;
             flowMan.SignInValues = signIn;
             flowMan.ParseInterface = parse;
+            flowMan.gameObject.AddComponent<FacebookBehaviour>(); // FlowMan's GetComponent finds it
             offline.render = render;
             offline.initOfflineFileList = fileList;
             online.render = render;
