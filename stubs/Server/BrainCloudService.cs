@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 
 namespace Server
 {
-    public class BrainCloudService : IDisposable
+    public class BrainCloudService : JsonService
     {
         // The reason codes BrainCloudClient.cs tells apart, and one for any other refusal.
         const int ProfileMismatch = 40206, MissingProfile = 40208, NoSession = 40303, TokenMismatch = 40307, Refused = 40001;
@@ -32,44 +32,19 @@ namespace Server
         }
 
         readonly Registry registry;
-        readonly HttpListener listener = new HttpListener();
 
         public BrainCloudService(Registry registry, Settings settings)
         {
             this.registry = registry;
-            listener.Prefixes.Add("http://127.0.0.1:" + settings.Port + "/braincloud/");
-            listener.Start();
-            Task.Run(Serve);
+            Listen("http://127.0.0.1:" + settings.Port + "/braincloud/");
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
-        async Task Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Answer(context));
-            }
-        }
-
-        void Answer(HttpListenerContext context)
+        protected override void Answer(HttpListenerContext context)
         {
             JsonObject answer;
             try
             {
-                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string body = Body(context);
                 JsonNode args = JsonNode.Parse(body.Length == 0 ? "{}" : body);
                 string operation = context.Request.Url.AbsolutePath.Substring("/braincloud/".Length);
                 answer = new JsonObject { ["status"] = 200, ["data"] = Call(operation, args, context.Request.Headers["Session-Id"]) };
@@ -79,10 +54,7 @@ namespace Server
                 answer = new JsonObject { ["status"] = 400, ["reason_code"] = Reason(e), ["status_message"] = e.Message };
                 context.Response.StatusCode = 400;
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            Reply(context, answer);
         }
 
         JsonNode Call(string operation, JsonNode args, string session)

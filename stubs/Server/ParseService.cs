@@ -15,49 +15,24 @@ using System.Threading.Tasks;
 
 namespace Server
 {
-    public class ParseService : IDisposable
+    public class ParseService : JsonService
     {
         readonly Registry registry;
         readonly int onlineVersion;
-        readonly HttpListener listener = new HttpListener();
 
         public ParseService(Registry registry, Settings settings)
         {
             this.registry = registry;
             onlineVersion = settings.OnlineVersion;
-            listener.Prefixes.Add("http://127.0.0.1:" + settings.Port + "/");
-            listener.Start();
-            Task.Run(Serve);
+            Listen("http://127.0.0.1:" + settings.Port + "/");
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
-        async Task Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Answer(context));
-            }
-        }
-
-        void Answer(HttpListenerContext context)
+        protected override void Answer(HttpListenerContext context)
         {
             JsonNode answer;
             try
             {
-                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string body = Body(context);
                 JsonElement args = JsonDocument.Parse(body.Length == 0 ? "{}" : body).RootElement;
                 string path = context.Request.Url.AbsolutePath.Trim('/');
                 JsonNode result = Call(path, args, context.Request.Headers["Session-Token"]);
@@ -70,10 +45,7 @@ namespace Server
                 answer = new JsonObject { ["code"] = Code(why), ["error"] = char.ToLowerInvariant(name[0]) + name.Substring(1) + ": " + e.Message };
                 context.Response.StatusCode = 400;
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            Reply(context, answer);
         }
 
         JsonNode Call(string path, JsonElement args, string token)
