@@ -19,22 +19,7 @@ namespace Precinct.Tests.Scene {
 		/// its first move phase, which the scene shows.
 		/// </summary>
 		public UnityGameStateEventTests() {
-			UnityEngineHost.Engine.Reset();
-			var root = new GameObject("UI");
-			scene = root.AddComponent<UnityGameState>();
-			var gameplay = new GameObject("Gameplay");
-			gameplay.SetActive(false); // its OnEnable, and the flow's Awake, want the whole UI
-			var screen = gameplay.AddComponent<GameplayScreen>();
-			Set(screen, "allPlayersWidget", gameplay.AddComponent<AllPlayersWidget>());
-			Set(screen, "mainDialogHandler", gameplay.AddComponent<MainDialogHandler>());
-			Set(screen, "modalDialogHandler", gameplay.AddComponent<ModalDialogHandler>());
-			Set(screen, "airSupportDialogHandler", gameplay.AddComponent<AirSupportDialogHandler>());
-			Set(screen, "choosePoliceScreen", gameplay.AddComponent<ChoosePoliceScreen>());
-			var ui = root.AddComponent<UI>();
-			Set(ui, "gameplayScreen", screen);
-			Set(ui, "unityGameState", scene);
-			Set(ui, "flowMan", gameplay.AddComponent<FlowMan>());
-			new GameObject("Render").AddComponent<Precinct_UnityRender>().Init();
+			scene = UnityGameStateTests.BuildUi(out GameplayScreen screen);
 			zoom = new GameObject("Camera").AddComponent<GameplayCameraController>().GetComponent<ZoomCameraController>();
 			zoom.enabled = false; // its springs want the scene's two cameras
 

@@ -18,11 +18,22 @@ namespace Precinct.Tests.Scene {
 		/// whose state the scene shows.
 		/// </summary>
 		public UnityGameStateTests() {
+			scene = BuildUi(out screen);
+
+			game.Client.Init(OfflineGame.Config);
+			foreach(string c in new[] { "CHOOSE_POLICE\\player1\\Horace Sears", "CHOOSE_POLICE\\player2\\Gloria Odell", "CHOOSE_POLICE\\player3\\Yvonne Pierce" })
+				game.Send(c);
+			scene.YourTeamIs("ALL");
+			UnityGameStateEventTests.ShowState(scene, game.Render.State);
+		}
+
+		/// <summary>The UI root with its UnityGameState, the flow, a GameplayScreen whose handlers have no dialogs open, and the debug render.</summary>
+		internal static UnityGameState BuildUi(out GameplayScreen screen) {
 			UnityEngineHost.Engine.Reset();
 			var root = new GameObject("UI");
-			scene = root.AddComponent<UnityGameState>();
+			var scene = root.AddComponent<UnityGameState>();
 			var gameplay = new GameObject("Gameplay");
-			gameplay.SetActive(false); // its OnEnable wants the whole screen's widgets
+			gameplay.SetActive(false); // its OnEnable, and the flow's Awake, want the whole UI
 			screen = gameplay.AddComponent<GameplayScreen>();
 			Set(screen, "allPlayersWidget", gameplay.AddComponent<AllPlayersWidget>());
 			Set(screen, "mainDialogHandler", gameplay.AddComponent<MainDialogHandler>());
@@ -34,12 +45,7 @@ namespace Precinct.Tests.Scene {
 			Set(ui, "unityGameState", scene);
 			Set(ui, "flowMan", gameplay.AddComponent<FlowMan>());
 			new GameObject("Render").AddComponent<Precinct_UnityRender>().Init();
-
-			game.Client.Init(OfflineGame.Config);
-			foreach(string c in new[] { "CHOOSE_POLICE\\player1\\Horace Sears", "CHOOSE_POLICE\\player2\\Gloria Odell", "CHOOSE_POLICE\\player3\\Yvonne Pierce" })
-				game.Send(c);
-			scene.YourTeamIs("ALL");
-			UnityGameStateEventTests.ShowState(scene, game.Render.State);
+			return scene;
 		}
 
 		static void Set(object target, string field, object value) {
