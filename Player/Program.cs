@@ -1,9 +1,11 @@
 // The start: does the Unity player's part for the game. It loads the first scene (Scene.Build), runs frames,
 // prints what the player would see when it changes, and takes console lines as the player's input (Scene.Do).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngineHost;
 
 namespace PrecinctPlayer
@@ -32,11 +34,14 @@ namespace PrecinctPlayer
                 Scene.Build();
                 Console.WriteLine("Input: a button number, Object.Method args, click Name, type Field text, or quit (README.md, Start).");
                 var seen = new Dictionary<string, string>();
+                // Lines are read on a thread of their own: as in Unity, frames go on while the player thinks.
+                var lines = new BlockingCollection<string>();
+                new Thread(() => { string l; do lines.Add(l = Console.ReadLine()); while (l != null); }) { IsBackground = true }.Start();
                 Scene.Settle();
                 Print(seen);
                 while (!Engine.HasQuit)
                 {
-                    string line = Console.ReadLine();
+                    string line = Next(lines, seen);
                     if (line == null)
                         line = "quit"; // the window closes
                     else if (Console.IsInputRedirected)
@@ -50,6 +55,25 @@ namespace PrecinctPlayer
                 }
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Waits for the next console line. Meanwhile frames run at Unity's pace, 30 a second, and what changes
+        /// without the player (an answer from a server, another player's move) is printed once it has settled.
+        /// </summary>
+        static string Next(BlockingCollection<string> lines, Dictionary<string, string> seen)
+        {
+            string line, last = null;
+            for (int quiet = 0; !lines.TryTake(out line, 33); )
+            {
+                Engine.Frame();
+                string now = string.Join("\n", Scene.View().Select(p => p.Value));
+                quiet = now == last ? quiet + 1 : 0;
+                last = now;
+                if (quiet == 5)
+                    Print(seen);
+            }
+            return line;
         }
 
         /// <summary>Prints each part of the view that changed since it was last printed; of the event queue, only the new events.</summary>

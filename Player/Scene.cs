@@ -39,7 +39,9 @@ namespace PrecinctPlayer
             var ui = Root<UI>(roots);
             var screenMan = Root<FEScreenMan>(roots);
             var popupMan = Root<FEPopupMan>(roots);
+            // Named as in the scene file, where AutoReconnector finds it.
             var flowMan = Root<FlowMan>(roots);
+            flowMan.name = "FrontendScreenMan";
             var offline = Root<Offline_Precinct>(roots);
             var online = Root<Online_Precinct>(roots);
             var parse = Root<ParseInterface>(roots);
@@ -79,6 +81,8 @@ namespace PrecinctPlayer
             myGames.ParseInterface = parse;
             myGames.FlowMan = flowMan;
             Blank(myGames, myGames.gameObject);
+            // The disconnected popup retries every few seconds until the game is back.
+            popupMan.Popup_Disconnected.AddComponent<AutoReconnector>().PERIOD = 5;
 
             Set(ui, "flowMan", flowMan);
             Set(ui, "screenMan", screenMan);
