@@ -268,7 +268,8 @@ namespace Precinct
           // location.
           int randomHood = rng.Next(1, 7);
           string hood = randomHood + " Hood";
-          lookupCityBlock[hood]["punks"] = punks_on_emergency;
+          Number punksInHood = lookupCityBlock[hood].Get<Number>("punks");
+          lookupCityBlock[hood]["punks"] = punks_on_emergency + (punksInHood == null ? 0 : (int)punksInHood);
           activePunks += punks_on_emergency;
           g["activePunks"] = activePunks;
         }

@@ -124,6 +124,22 @@ namespace Precinct.Tests.Rules {
 		}
 
 		[Fact]
+		public void InitCountsThePunksItPlaces() {
+			// Five starting emergencies put their punks on random hoods, so two of them share a hood in most games.
+			for(int i = 0; i < 10; ++i) {
+				var server = new ServerGame(new Precinct_EventProcessor(), OfflineGame.GameData, new Precinct_Init(), null);
+				server.InitGame("3~Game~7~20~1~8~5~False~custom");
+				Database state = server.GetState().state;
+				float placed = 0;
+				foreach(Row l in state["gameLocations"].Get()) {
+					Number punks = l.Get<Number>("punks");
+					if(punks != null) placed += (float)punks;
+				}
+				Assert.Equal((float)state["game"].First().Get<Number>("activePunks"), placed);
+			}
+		}
+
+		[Fact]
 		public void ShippedGameDataIsWhatStaticBootstrapBuilds() {
 			Assert.Equal(StaticBootstrap.Create(), OfflineGame.GameData);
 		}
