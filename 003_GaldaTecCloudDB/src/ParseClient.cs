@@ -69,11 +69,11 @@ namespace GaldaTec.CloudDB
                                 usernameTaken = true;
                             }
                         }
-                        // A taken username is reported as BadEmail, and any other failure as
-                        // AccountExists.
+                        // A taken username is reported as AccountExists, and any other failure as
+                        // BadEmail.
                         failure (usernameTaken 
-                            ? CreateFailureReason.BadEmail 
-                            : CreateFailureReason.AccountExists);
+                            ? CreateFailureReason.AccountExists 
+                            : CreateFailureReason.BadEmail);
                     } 
                     else 
                     {

@@ -57,7 +57,7 @@ namespace Precinct.Tests.CloudDB {
 			return answer.Task.Result;
 		}
 
-		string SignUp(string email) {
+		protected string SignUp(string email) {
 			return Wait<string>(done => client.CreateAccount(email, email.Split('@')[0], "pw-" + email, () => done("ok"), r => done(r.ToString())));
 		}
 
@@ -160,6 +160,14 @@ namespace Precinct.Tests.CloudDB {
 	public class ParseClientTests : ClientTests {
 		protected override IClient NewClient() {
 			return new ParseClient(new ParseAppInfo(), 6);
+		}
+
+		[Fact]
+		public void CreateAccountTellsATakenEmailFromAMalformedOne() {
+			SignUp("ann@example.com");
+			client.SignOut();
+			Assert.Equal("AccountExists", SignUp("ann@example.com"));
+			Assert.Equal("BadEmail", SignUp("not-an-email"));
 		}
 	}
 
