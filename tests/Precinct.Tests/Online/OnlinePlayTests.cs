@@ -134,7 +134,7 @@ namespace Precinct.Tests.Online {
 		public void PoliceAreChosenTheGameBegunAndTurnsReachTheOtherPlayerButARefusedRequestChangesNothing() {
 			BothEnter();
 			Click("Player 1 select Horace Sears");
-			Until(() => bobSees.Events.Contains("SET_POLICE\\player1\\Horace Sears"));
+			Until(() => bobSees.Events.Contains("SET_POLICE\\player1\\Horace Sears") && Part("board").Contains("player1 has chosen Horace Sears"));
 			string events = Part("events");
 			BobAsks("CHOOSE_POLICE\\player2\\Horace Sears");
 			Assert.DoesNotContain(bobSees.Events, e => e.Contains("player2"));
@@ -142,8 +142,7 @@ namespace Precinct.Tests.Online {
 			BobAsks("CHOOSE_POLICE\\player2\\Gloria Odell");
 			Until(() => Part("board").Contains("player2 has chosen Gloria Odell"));
 			Click("Start the game!");
-			Until(() => bobSees.Events.Contains("PHASE\\move"));
-			Assert.Contains("Phase: move", Part("board"));
+			Until(() => bobSees.Events.Contains("PHASE\\move") && Part("board").Contains("Phase: move"));
 			string move = Regex.Match(Part("buttons"), @"Move to (\w+)").Groups[1].Value;
 			Click("^Move to " + move + "$");
 			Until(() => bobSees.Events.Contains("MOVE\\player1\\" + move));
