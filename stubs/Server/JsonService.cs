@@ -23,7 +23,15 @@ namespace Server
 
         public void Dispose()
         {
-            listener.Close();
+            // Closing also closes the responses still being answered; one being written just then can make
+            // Close throw, after the port is already free.
+            try
+            {
+                listener.Close();
+            }
+            catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
+            {
+            }
         }
 
         async Task Serve()
