@@ -66,9 +66,10 @@ static class Program
         Engine.Frame();
         spawner.BroadcastMessage("Event", "Alarm");
         Engine.Frame();
-        var copies = HardCoreSpawnDepot.Instance.SpawnTargets.Select(t => t.Value.Spawnable).ToList();
+        var spawnDepot = HardCoreSpawnDepot.Instance;
+        var copies = spawnDepot.SpawnTargets.Select(t => t.Value.Spawnable).ToList();
         Console.WriteLine("Spawning: {0} of {1} in {2} active, {3} at {4}", copies.Count(c => c.gameObject.activeSelf), copies.Count,
-            HardCoreSpawnDepot.Instance.name, copies[0].name, copies[0].transform.position);
+            spawnDepot.name, copies[0].name, copies[0].transform.position);
 
         // 3. Scene loads: the next scene holds a second singleton.
         var singleton = new GameObject("Audio", typeof(HardCoreSingleton));
