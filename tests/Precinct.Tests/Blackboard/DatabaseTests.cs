@@ -65,5 +65,17 @@ namespace Precinct.Tests.Blackboard {
 			row["n"] = null;
 			Assert.Null(row.Get("n"));
 		}
+
+		[Fact]
+		public void MalformedNestedFieldFailsTheReadInsteadOfReadingNull() {
+			var custodian = new Custodian(100);
+			Database db = custodian.NewDatabase();
+			db["t"].New()["n"] = 1;
+			string text = custodian.Serialize(db);
+			string spuid = "S(SU)" + db["t"].First().Spuid.ToString();
+			Assert.Contains(spuid, text);
+
+			Assert.ThrowsAny<System.Exception>(() => custodian.DeserializeDatabase(text.Replace(spuid, "S(SU)x")));
+		}
 	}
 }

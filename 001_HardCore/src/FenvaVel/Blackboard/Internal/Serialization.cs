@@ -1018,13 +1018,13 @@ namespace HardCore.Blackboard.Internal
 				T result = default(T);
 				try
 				{
-					// A constructor exception is logged, not rethrown: the caller gets default(T),
-					// and the cursor is left wherever the constructor stopped.
+					// A constructor exception is logged and then rethrown to the caller.
 					result = (T)c.Invoke(serializeParms.ToArray());
 				}
 				catch (Exception e)
 				{
 					Debug.Error(string.Format("Failed to invoke constructor for type {0}:\n\t{1}", typeof(T).FullName, e.Message));
+					throw;
 				}
 
 				// Objects with dependencies are handed to the workshop for later resolution, so a
