@@ -44,6 +44,24 @@ namespace Precinct.Tests.Blackboard {
 		}
 
 		[Fact]
+		public void UnresolvedReferenceKeepsItsRowWhenSavedAgain() {
+			var custodian = new Custodian(100);
+			Database statics = custodian.NewDatabase();
+			Row card = statics["cards"].New();
+			Database state = custodian.NewDatabase();
+			state["game"].New()["card"] = card;
+			string custodianText = custodian.Serialize(), staticsText = custodian.Serialize(statics);
+
+			// Read without the database it points into, the reference stays unresolved until it is saved again.
+			var partial = Custodian.Deserialize(custodianText);
+			string savedAgain = partial.Serialize(partial.DeserializeDatabase(custodian.Serialize(state)));
+
+			var restored = Custodian.Deserialize(custodianText);
+			Row card2 = restored.DeserializeDatabase(staticsText)["cards"].First();
+			Assert.Same(card2, restored.DeserializeDatabase(savedAgain)["game"].First().Get<Row>("card"));
+		}
+
+		[Fact]
 		public void TextsWithLeadingSpaceBackslashAndNewlinesComeBackUnchanged() {
 			var custodian = new Custodian(1);
 			Database db = custodian.NewDatabase();

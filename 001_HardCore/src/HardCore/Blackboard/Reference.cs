@@ -60,13 +60,14 @@ namespace HardCore.Blackboard
 		internal override void SerializeValue( SerializationBuffer buffer )
 		{
 			// Only the null flag is written for an empty reference; the ids come from the live
-			// row, not the stored fields.
-			buffer.Set( SerializationLabels.NullLabel, value == null );
-			if( value != null )
+			// row when linked, otherwise from the stored fields.
+			bool isNull = value == null && (database == Spuid.Null || table == Spuid.Null || row == Spuid.Null);
+			buffer.Set( SerializationLabels.NullLabel, isNull );
+			if( !isNull )
 			{
-				buffer.Set( SerializationLabels.DatabaseLabel, value.Table.Database.Spuid );
-				buffer.Set( SerializationLabels.TableLabel, value.Table.Spuid );
-				buffer.Set( SerializationLabels.RowLabel, value.Spuid );
+				buffer.Set( SerializationLabels.DatabaseLabel, value != null ? value.Table.Database.Spuid : database );
+				buffer.Set( SerializationLabels.TableLabel, value != null ? value.Table.Spuid : table );
+				buffer.Set( SerializationLabels.RowLabel, value != null ? value.Spuid : row );
 			}
 		}
 
