@@ -21,7 +21,7 @@ namespace GaldaTec.OfflineClientInterface
 		static int					lastProcessedEvent;
 		static ClientGame			game;
 
-		int							currentClientID;
+		static int					currentClientID;
 
 		public ClientInterface (Custodian custodian,        // N.B. Client and server share same custidan if local
 			int									id,         // Player's ID number (0-based)
