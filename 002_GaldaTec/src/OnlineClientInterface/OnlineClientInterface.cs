@@ -267,18 +267,22 @@ namespace GaldaTec.OnlineClientInterface
 		{
 			isLiveGame				= false;
 			needFullStateOnConnect 	= true;
+			mode					= Mode.EnteringRoom;
 			comms.Create (gameName);
 		}
 
 		public	void PrivateGame  (string name, string parseID, bool needFullState)
 		{
+			isLiveGame				= false;
 			needFullStateOnConnect 	= needFullState;
+			mode					= Mode.EnteringRoom;
 			comms.JoinOrCreate(name, parseID);	}
 
 		public	void JoinNewGame  (string gameName)
 		{
 			isLiveGame				= false;
 			needFullStateOnConnect 	= true;
+			mode					= Mode.EnteringRoom;
 			comms.Join (gameName);
 		}
 
@@ -386,6 +390,7 @@ namespace GaldaTec.OnlineClientInterface
 		public void GameOn()
 		{
 			mode = Mode.InGame;
+			isLiveGame = true;
 			render.GameOn ();
 		}
 
@@ -460,7 +465,11 @@ namespace GaldaTec.OnlineClientInterface
 		{
 			Service (); 
 			if (!IsConnected && everConnected)
+			{
+				everConnected = false;
+				myPlayerNumber = -1;
 				client.CB_Disconnected ();
+			}
 
 			switch (cloudConnect)
 			{
