@@ -657,6 +657,8 @@ public class BustPunksDialog : AbstractMainDialog
         // Attempts start at zero here and are expected to be set by a later
         // BUST_ATTEMPTS_FINALIZED.
         finalBustAttempts = 0;
+        didBust = true;
+        punksRemaining = (int)GetPunkCount(gameState.CurrentState);
         MoveToPartTwo(bustChance, (int)GetPunkCount(gameState.CurrentState));
     }
 
