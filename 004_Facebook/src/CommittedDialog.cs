@@ -31,7 +31,8 @@ public class CommittedDialog : AbstractModalDialog
 	    if (eventCard != null)
 	    {
             var eventCardGameObject = InstantiateEventCard(eventCard);
-	        AnchorObject(eventCardGameObject.GetComponent<RectTransform>(), parentWidget);
+	        if (eventCardGameObject != null)
+	            AnchorObject(eventCardGameObject.GetComponent<RectTransform>(), parentWidget);
 	    }
         
 	    var openLocation = UI.Instance.GameplayScreen.GetPlayerPortraitPosition(id);
