@@ -108,6 +108,7 @@ class Debug_UnityRenderer
 
 		if ( split[0] == "CHOOSE_POLICE" )
 		{
+			useState = ultimateState ;
 			_ChoosePoliceDisplay() ;
 			_CalculateAllOptions() ;
 			_RenderAllOptions() ;
