@@ -124,6 +124,8 @@ public class DraggableCloneWidget : MonoBehaviour, IBeginDragHandler, IDragHandl
       }
       else
       {
+        Destroy(dragClone.gameObject);
+        dragClone = null;
         parentScroll = GetComponentInParent<ScrollRect>();
         if (parentScroll != null)
         {

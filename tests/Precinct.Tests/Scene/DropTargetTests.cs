@@ -18,6 +18,13 @@ namespace Precinct.Tests.Scene {
 		public override void OnCardRemoved(PlayerPoliceCard card) { Noted.Add("removed " + card.name); }
 	}
 
+	/// <summary>A scroll view that counts the drags it is handed.</summary>
+	public class CountingScrollRect : ScrollRect {
+		public int Begins, Drags;
+		public override void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData) { Begins++; }
+		public override void OnDrag(UnityEngine.EventSystems.PointerEventData eventData) { Drags++; }
+	}
+
 	public class DropTargetTests {
 		public DropTargetTests() {
 			Engine.Reset();
@@ -77,6 +84,20 @@ namespace Precinct.Tests.Scene {
 			area.RemoveCard(card);
 			Assert.Equal(0, content.childCount);
 			Assert.Same(area.transform, card.transform.parent);
+		}
+
+		[Fact]
+		public void DragAcrossTheCloneWidgetsDirectionScrollsItsList() {
+			var scroll = new GameObject("List", typeof(RectTransform)).AddComponent<CountingScrollRect>();
+			var widget = new GameObject("Officer", typeof(RectTransform)).AddComponent<DraggableCloneWidget>();
+			widget.transform.SetParent(scroll.transform, false);
+			Set(widget, "allowedDirection", DraggableCloneWidget.Direction.Horizontal);
+			var drag = new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(0, 5) };
+
+			widget.OnBeginDrag(drag);
+			widget.OnDrag(drag);
+			Assert.Equal(1, scroll.Begins);
+			Assert.Equal(1, scroll.Drags);
 		}
 	}
 }
