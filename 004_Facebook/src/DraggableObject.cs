@@ -383,7 +383,7 @@ public partial class DraggableObject : MonoBehaviour
             case DropResponse.ReturnToStart:
             {
                 //Recoil back to the start position
-                transform.position = dragData.Start;
+                dragData.Target.position = dragData.Start;
                 break;
             }
         }
