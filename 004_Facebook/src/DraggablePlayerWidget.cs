@@ -341,11 +341,15 @@ public class DraggablePlayerWidget : DraggableWidget, IDragDropTarget
 		if (screen.PleaseMayI(chooseCommand)) {
 			UI.Instance.GameplayScreen.ChoosePoliceScreen.DebugLog(()=>"Set: " + chooseCommand);
 			state.SetCommand(chooseCommand);
+			other.parent.GetComponentInParent<PlayerSelectWidget>().TurnOffBlackoutObjects();
 			PlayerSelectWidget grandparent = parent.GetComponentInParent<PlayerSelectWidget>();
 			grandparent.TurnOnBlackoutObjects(policeId);
 			
 			selectedWidget = other.selectedWidget;
 			selectedWidget.AssignDraggable(this);
+			other.selectedWidget = null;
+			other.parent.AssignDraggable(other);
+			other.rectTransform.SetAsFirstSibling();
 			yield return new WaitForEndOfFrame();
 		}
 	}
