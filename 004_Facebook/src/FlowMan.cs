@@ -493,6 +493,7 @@ public class FlowMan : MonoBehaviour
             Facebook.SignOut();
 		}
 		ParseInterface.SignOut();
+        PlayerPrefs.DeleteKey("SIGNIN_PASSWORD");
         isSignedIn = false;
 
         ScreenMan.SetScreen (ScreenMan.Screen_SignIn);

@@ -102,6 +102,13 @@ namespace Precinct.Tests.Online {
 			Run();
 			Do("FlowMan.ClickedOnlineGame");
 			Assert.Equal("Screen_ChooseOnlineGame", Part("screen"));
+
+			// Signed out, the next run asks again.
+			Do("FlowMan.SignOut", "quit");
+			Engine.Reset();
+			Run();
+			Do("FlowMan.ClickedOnlineGame");
+			Assert.Equal("Screen_SignIn", Part("screen"));
 		}
 
 		[Fact]
