@@ -742,7 +742,7 @@ public class HandleEmergencyDialog : AbstractMainDialog
                     committedDonutCards.Remove(card);
                     if (card)
                     {
-                        UnityEngine.Object.Destroy(card);
+                        UnityEngine.Object.Destroy(card.gameObject);
                     }
                 }
             }
