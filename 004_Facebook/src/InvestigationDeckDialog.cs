@@ -371,7 +371,7 @@ public class InvestigationDeckDialog : AbstractMainDialog
                     MainDialogDonutCard card = committedDonutCards[0];
                     committedDonutCards.Remove(card);
                     if (card)
-                        Destroy(card);
+                        Destroy(card.gameObject);
                 }
             }
             else
