@@ -213,12 +213,14 @@ public class MainDialogHandler : MonoBehaviour {
   }
 
   /// <summary>
-  /// Unlike the other forwarders, this one has no check for a missing AbstractMainDialog component.
+  /// Like the other forwarders, this one checks for a missing AbstractMainDialog component.
   /// </summary>
   public void EnableActionButtons() {
     if (cachedDialog != null) {
       AbstractMainDialog mainDialog = cachedDialog.GetComponent<AbstractMainDialog>();
-      mainDialog.EnableActionButtons();
+      if (mainDialog) { // will be null for screens which are not mainDialog
+        mainDialog.EnableActionButtons();
+      }
     }
   }
 
