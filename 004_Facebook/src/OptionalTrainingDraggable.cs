@@ -164,6 +164,11 @@ public class OptionalTrainingDraggable : DraggableWidget
             // Then commit to the server.
             gameState.SetCommand(command);
         }
+        else
+        {
+            // Not allowed to choose right now? Snap back.
+            UnchoosePlayer();
+        }
     }
 
     private void TryUnchooseMe()
