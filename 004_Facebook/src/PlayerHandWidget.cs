@@ -798,7 +798,7 @@ public class PlayerHandWidget : MonoBehaviour
 				if(corners[0].y < rect.yMin) rect.yMin = corners[0].y;
 				if(corners[1].y > rect.yMax) rect.yMax = corners[1].y;
 				// Corner order is bottom-left, top-left, top-right, bottom-right.
-				if(corners[2].y < rect.yMax) rect.yMax = corners[2].y;
+				if(corners[2].y > rect.yMax) rect.yMax = corners[2].y;
 				if(corners[3].y < rect.yMin) rect.yMin = corners[3].y;
 			}
 
