@@ -175,7 +175,9 @@ public static class PlayerPrefsFileSystem {
         {
             if(PlayerPrefs.HasKey("FILE_" + i + "_DESCRIPTION")) {
                 InternalFile iFile = new InternalFile();
-                iFile.createTime     = DateTime.Parse(PlayerPrefs.GetString("FILE_" + i + "_CREATE_TIME"));
+                // The time is written in the culture of its day; one that does not parse under
+                // today's culture reads as the earliest time and sorts first.
+                DateTime.TryParse(PlayerPrefs.GetString("FILE_" + i + "_CREATE_TIME"), out iFile.createTime);
                 iFile.description    = PlayerPrefs.GetString("FILE_" + i + "_DESCRIPTION");
                 iFile.playerPrefsIndex = i;
 
