@@ -378,9 +378,9 @@ public class Ugi : MonoBehaviour
             public Callback(float delay, DefaultDelegate callback) { this.delay = delay; this.callback = callback; }
             public override bool IsActive { get { return callback != null; } }
             /// <summary>
-            /// This registers the callback even when it is null, whatever IsActive reports.
+            /// This registers the callback only when IsActive reports true, so a null callback is skipped.
             /// </summary>
-            public override void Apply(Ugi ugi, string name) { ugi.AddUpdateCallback(delay, callback); }
+            public override void Apply(Ugi ugi, string name) { if (IsActive) { ugi.AddUpdateCallback(delay, callback); } }
         }
 
         public class EnterFrom : Display
