@@ -311,7 +311,7 @@ public abstract class UnityGameAction
             {
                 this.tweenRotation = this.target.AddComponent<TransformTweenRotation>();
                 this.tweenRotation.SetFromToCurrentValue();
-                this.tweenRotation.to = this.facing;
+                this.tweenRotation.to = faceRotation.eulerAngles;
                 // A 90 degree turn at UTurnSpeed 1 takes 0.5 seconds.
                 this.tweenRotation.duration = angle / (180 * this.behaviour.UTurnSpeed);
                 this.tweenRotation.onFinishedEvent.AddListener(this.End);
@@ -335,7 +335,7 @@ public abstract class UnityGameAction
                 if (Quaternion.Angle(this.target.transform.rotation, this.turnToFace[0]) < 1f)
                     this.turnToFace.RemoveAt(0);
             }
-            else
+            else if (this.tweenRotation == null)
             {
                 this.End();
             }
