@@ -429,11 +429,9 @@ namespace HardCore
                     {
                         if (outDir.FullName.StartsWith(this.historyRoot.FullName, StringComparison.OrdinalIgnoreCase))
                         {
-                            // The text after the prefix must parse as an integer. Otherwise
-                            // int.Parse throws FormatException, which the catch below does not
-                            // handle.
-                            int index = int.Parse(outDir.FullName.Substring(this.historyRoot.Length));
-                            if (index >= this.minDeleteIndex)
+                            // Folders whose text after the prefix is not an integer are skipped.
+                            int index;
+                            if (int.TryParse(outDir.FullName.Substring(this.historyRoot.Length), out index) && index >= this.minDeleteIndex)
                             {
                                 Debug.Log(HardCore.Base.Channel.BackupDepot, Debug.Level.Verbose, "HardCore.BackupDepot.HistoryCleaner.CleanDirs -> Deleting " + outDir.FullName);
                                 FileSys.ForceDeleteDirectory(outDir.FullName);
@@ -444,6 +442,10 @@ namespace HardCore
                 catch (HardCore.BackupDepot.Exception ex)
                 {
                     Debug.Log(HardCore.Base.Channel.BackupDepot, Debug.Level.Error, "HardCore.BackupDepot.HistoryCleaner.CleanDirs -> Caught exception: " + ex.Message);
+                }
+                catch (IOException ex)
+                {
+                    Debug.Log(HardCore.Base.Channel.BackupDepot, Debug.Level.Error, "HardCore.BackupDepot.HistoryCleaner.CleanDirs -> Caught IO exception: " + ex.Message);
                 }
             }
         }

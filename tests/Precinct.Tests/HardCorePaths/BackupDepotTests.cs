@@ -53,6 +53,18 @@ namespace Precinct.Tests.HardCorePaths {
 		}
 
 		[Fact]
+		public void HistoryCleanerDeletesOldNumberedFoldersAndSkipsOthers() {
+			string older = src + ".HC.BACKUP/proc/Older.";
+			Directory.CreateDirectory(older + "bak");
+			Directory.CreateDirectory(older + "7");
+			NewDepot();
+			// The cleaner works on a thread of its own.
+			for(int i = 0; i < 100 && Directory.Exists(older + "7"); ++i) System.Threading.Thread.Sleep(50);
+			Assert.False(Directory.Exists(older + "7"));
+			Assert.True(Directory.Exists(older + "bak"));
+		}
+
+		[Fact]
 		public void RejectsMissingRootsOverlapsAndSources() {
 			var depot = NewDepot();
 			Assert.Throws<BackupDepot.Exception.InvalidRootDirectory>(() => depot.AddBackupDirectory(new PathName.Dir(tmp + "/none"), new PathName.Dir("")));
