@@ -241,7 +241,7 @@ namespace HardCore
 
             public override int GetHashCode()
             {
-                return this.pathname.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(this.pathname);
             }
 
             public override bool Equals(object obj)
@@ -265,7 +265,7 @@ namespace HardCore
                 int lastValidChar = this.pathname.LastIndexOf(PathName.DirectorySeparatorChar);
                 if (lastValidChar < 0)
                 {
-                    lastValidChar = this.pathname.Length;
+                    lastValidChar = 0;
                 }
                 if ((startIndex + length) > lastValidChar)
                 {
@@ -340,7 +340,7 @@ namespace HardCore
             {
                 // A slice reaching past the last separator keeps the pattern segment; otherwise
                 // the result is a Dir.
-                if ((startIndex + length) > this.pathname.LastIndexOf(PathName.DirectorySeparatorChar))
+                if ((startIndex + length) > Math.Max(this.pathname.LastIndexOf(PathName.DirectorySeparatorChar), 0))
                 {
                     return new Pattern(this.pathname.Substring(startIndex, length)
                                                       .TrimEnd(PathName.DirectorySeparatorChar));
@@ -366,7 +366,7 @@ namespace HardCore
 
             public override int GetHashCode()
             {
-                return this.pathname.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(this.pathname);
             }
 
             public override bool Equals(object obj)
@@ -503,9 +503,9 @@ namespace HardCore
             int directoryEnds = pathname.LastIndexOf(PathName.DirectorySeparatorChar);
 
             int nameEnds = (extensionStarts > directoryEnds) ? extensionStarts : pathname.Length;
-            // The dot is trimmed off both ends of the base path, and passing null removes the
+            // Trailing dots are trimmed off the base path, and passing null removes the
             // extension.
-            return NewObjectOfType(pathname.Substring(0, nameEnds).Trim('.') + ((extension != null) ? "." + extension.Trim(".".ToCharArray()) : String.Empty));
+            return NewObjectOfType(pathname.Substring(0, nameEnds).TrimEnd('.') + ((extension != null) ? "." + extension.Trim(".".ToCharArray()) : String.Empty));
         }
 
         public PathName Clone()
