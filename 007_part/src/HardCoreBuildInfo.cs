@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using HardCore;
 using UnityEngine;
@@ -116,9 +117,9 @@ public class HardCoreBuildInfo : MonoBehaviour
             } else if (typeof(T) == typeof(float))
             {
                 float v;
-                // Parses with the current culture, so a decimal separator that differs from the
-                // one written at build time makes the value fail to parse.
-                if (float.TryParse(valueString, out v))
+                // Parses with the invariant culture, so the value reads the same whatever the
+                // culture of the machine.
+                if (float.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
                 {
                     foundValue = true;
                     value = (T) (object) v;
