@@ -33,8 +33,12 @@ public class HardCoreReleaseMode : MonoBehaviour
     {
         foreach (var script in DisableTheseScripts)
         {
-            // A destroyed or unassigned entry in the list throws here, and the later entries are
-            // then left enabled.
+            // A destroyed or unassigned entry in the list is skipped so the later entries are
+            // still disabled.
+            if (script == null)
+            {
+                continue;
+            }
             script.enabled = false;
         }
     }
