@@ -79,7 +79,7 @@ public class HardCoreDebugController : MonoBehaviour
 
 		foreach(Assembly scriptAssembly in AppDomain.CurrentDomain.GetAssemblies())
 		{
-			IEnumerable<Type> enumTypes = scriptAssembly.GetTypes().Where(t => t.IsEnum
+			IEnumerable<Type> enumTypes = GetLoadableTypes(scriptAssembly).Where(t => t.IsEnum
 											                       && Attribute.IsDefined(t,
 												                     typeof(ChannelsAttribute)));
 			foreach(Type t in enumTypes)
@@ -100,7 +100,7 @@ public class HardCoreDebugController : MonoBehaviour
 
 			// Types marked with UserChannelsAttribute must expose a public static parameterless
 			// Activate; failures are logged and scanning continues.
-			IEnumerable<Type> userChannelTypes = scriptAssembly.GetTypes().Where(t => Attribute.IsDefined(t, typeof(UserChannelsAttribute)));
+			IEnumerable<Type> userChannelTypes = GetLoadableTypes(scriptAssembly).Where(t => Attribute.IsDefined(t, typeof(UserChannelsAttribute)));
 			foreach(Type t in userChannelTypes)
 			{
 				MethodInfo activateMethod = t.GetMethod("Activate",
@@ -123,6 +123,18 @@ public class HardCoreDebugController : MonoBehaviour
 					                                                   , t.FullName));
 				}
 			}
+		}
+	}
+
+	private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+	{
+		try
+		{
+			return assembly.GetTypes();
+		}
+		catch(ReflectionTypeLoadException ex)
+		{
+			return ex.Types.Where(t => t != null);
 		}
 	}
 
