@@ -62,7 +62,7 @@ public class HardCoreFrameRateDisplay : MonoBehaviour
     }
 
     // Per-frame rate, so the shown value is the mean of rates, not frames over elapsed time.
-    float frameRate = 1f / Time.deltaTime;
+    float frameRate = 1f / Time.unscaledDeltaTime;
     frameTimes.Add(frameRate);
   }
 
