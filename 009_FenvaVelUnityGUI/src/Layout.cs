@@ -64,7 +64,7 @@ namespace HardCore.Unity.GUI
 		public static int StringListSelector(int selected, string[] values, float buttonWidth, float textWidth)
 		{
 			GUILayout.BeginHorizontal();
-			using(new SetEnabled(selected > 0))
+			using(new SetEnabled(UnityEngine.GUI.enabled && selected > 0))
 			{
 				if(GUILayout.Button("<", GUILayout.MaxWidth(buttonWidth)))
 				{ selected --; }
@@ -72,7 +72,7 @@ namespace HardCore.Unity.GUI
 
 			GUILayout.Label(values[Mathf.Max(selected, 0)].ToString(), GUILayout.MaxWidth(textWidth));
 
-			using(new SetEnabled(selected < values.Length - 1))
+			using(new SetEnabled(UnityEngine.GUI.enabled && selected < values.Length - 1))
 			{
 				if(GUILayout.Button(">", GUILayout.MaxWidth(buttonWidth)))
 				{ selected ++; }
@@ -90,7 +90,7 @@ namespace HardCore.Unity.GUI
 			var valueNames = System.Enum.GetNames(typeof(T));
 			int index = System.Array.IndexOf(values, value);
 			index = GUILayout.SelectionGrid(index, valueNames, valueNames.Length);
-			return values[index];
+			return index < 0 ? value : values[index];
 		}
 
 		#endregion
