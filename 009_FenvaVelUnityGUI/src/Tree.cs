@@ -29,7 +29,7 @@ namespace HardCore.Unity.GUI
 				GUILayout.Space(Margin + treeElement.Depth*Indent);			
 				// The toggle shows Active, not Selected.
 				var selected = GUILayout.Toggle(treeElement.Active, treeElement.DisplayName);
-				if(!treeElement.Obligated)
+				if(!treeElement.Obligated && selected != treeElement.Active)
 				{
 					treeElement.Selected = selected;
 				}
