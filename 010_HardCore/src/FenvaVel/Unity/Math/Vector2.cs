@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 namespace FenvaVel.Unity.Math
 {
@@ -21,9 +22,9 @@ namespace FenvaVel.Unity.Math
             string[] vecData = vecStr.Trim("()".ToCharArray()).Split(",".ToCharArray());
             if (vecData.Length < 2) { throw new FormatException(String.Format("vecStr ({0}) is not a comma-separated set of at least two data points!", vecStr)); }
 
-            // float.Parse uses the current culture, so the decimal separator depends on the
-            // machine settings. It throws FormatException on a bad number.
-            return new UnityEngine.Vector2 (float.Parse(vecData[0]), float.Parse(vecData[1]));
+            // float.Parse uses the invariant culture, so the decimal separator is always a dot.
+            // It throws FormatException on a bad number.
+            return new UnityEngine.Vector2 (float.Parse(vecData[0], CultureInfo.InvariantCulture), float.Parse(vecData[1], CultureInfo.InvariantCulture));
         }
     }
 }
