@@ -41,7 +41,8 @@ namespace Precinct.Tests.Unity {
 			var path = new Path.Parabola(new Vector3(0f, 0f, 0f), new Vector3(7f, 5f, 0f), 3f, 1f);
 			Assert.Equal(new Vector3(0f, 0f, 0f), path.GetParametrizedLocation(0f));
 			Assert.Equal(new Vector3(7f, 5f, 0f), path.GetParametrizedLocation(1f));
-			Assert.Equal(6f, path.GetParametrizedLocation(6f / 7f).y, 3);
+			// The peak is the arc's top: climbs of 6 and 1 put it sqrt(6) / (sqrt(6) + 1) of the way along.
+			Assert.Equal(6f, path.GetParametrizedLocation(Mathf.Sqrt(6f) / (Mathf.Sqrt(6f) + 1f)).y, 3);
 		}
 	}
 }

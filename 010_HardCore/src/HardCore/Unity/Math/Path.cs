@@ -53,9 +53,9 @@ namespace HardCore.Unity.Math
 				if (standardEndHeight < minHeight)
 					Debug.Warning($"Invalid parabola initialization: peek height does not exceed end height by enough: {standardPeekHeight} vs. {end.y}!");
 
-				// Places the peak horizontally in proportion to the climbs on each side; with
-				// climbs 6 and 1 it sits 6/7 of the way along.
-				float standardPeekX = standardStartHeight / (standardStartHeight + standardEndHeight);
+				// Places the peak horizontally in proportion to the square roots of the climbs on
+				// each side; with climbs 6 and 1 it sits about 0.71 of the way along.
+				float standardPeekX = Mathf.Sqrt(standardStartHeight) / (Mathf.Sqrt(standardStartHeight) + Mathf.Sqrt(standardEndHeight));
 				float xMag = Vector.HorzMagnitude(end - start);
 				Vector2 peek = new Vector2(standardPeekX * xMag, standardPeekHeight - start.y);
 				Debug.Log(Channel.Path, "Parabolic peek relative to start: " + peek);
