@@ -32,9 +32,9 @@ namespace HardCore.Unity.Math
 	{
 		public static UnityEngine.Rect BoundsXYRect(UnityEngine.Bounds bounds)
 		{
-			// Passes max.y as the min argument and min.y as the max, so the resulting Rect has a
-			// negative height.
-			return UnityEngine.Rect.MinMaxRect(bounds.min.x, bounds.max.y, bounds.max.x, bounds.min.y);
+			// Passes min.y as the min argument and max.y as the max, so the resulting Rect has a
+			// non-negative height.
+			return UnityEngine.Rect.MinMaxRect(bounds.min.x, bounds.min.y, bounds.max.x, bounds.max.y);
 		}
 
 		/* Bounds */
