@@ -35,7 +35,17 @@ public class HardCoreStaticInitializer : MonoBehaviour
     {
         foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
         {
-            IEnumerable<Type> types = assembly.GetTypes().
+            Type[] allTypes;
+            try
+            {
+                allTypes = assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException ex)
+            {
+                HardCore.Debug.Error($"Failed to load some types from assembly '{assembly.FullName}':\n{ex}");
+                allTypes = ex.Types.Where(t => t != null).ToArray();
+            }
+            IEnumerable<Type> types = allTypes.
                     Where(t => System.Attribute.IsDefined(t, typeof(HardCore.Unity.InitializeOnLoadAttribute)));
             foreach (var type in types)
             {
