@@ -72,7 +72,7 @@ public class HardCoreResourceAsset {
     }
 
     public override int GetHashCode() {
-        return base.GetHashCode();
+        return fullPath != null ? fullPath.GetHashCode() : 0;
     }
 
     public override string ToString() {
