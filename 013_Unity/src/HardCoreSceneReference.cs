@@ -58,7 +58,7 @@ public class HardCoreSceneReference {
     }
 
     public override int GetHashCode() {
-        return base.GetHashCode();
+        return path != null ? path.GetHashCode() : 0;
     }
 
     public override string ToString() {
