@@ -5,8 +5,8 @@ using HardCore;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the first instance alive across scene loads; the game object of any later instance is
-/// disabled and destroyed.
+/// Keeps the first instance per SingletonType alive across scene loads; the game object of any
+/// later instance with the same SingletonType is disabled and destroyed.
 /// </summary>
 [AddComponentMenu("HardCore/Misc/Singleton")]
 public sealed class HardCoreSingleton : MonoBehaviour {
@@ -49,8 +49,9 @@ public sealed class HardCoreSingleton : MonoBehaviour {
     void Awake() {
         singletonType = ConvertSingletonType(singletonTypeName);
 
-        if (sSingleton == null) {
+        if (!sSingletons.Any(s => s != null && s.singletonType == singletonType)) {
             sSingleton = this;
+            sSingletons.Add(this);
             DontDestroyOnLoad(gameObject);
         }
         else {
@@ -68,4 +69,5 @@ public sealed class HardCoreSingleton : MonoBehaviour {
     }
 
     static MonoBehaviour sSingleton = null;
+    static readonly List<HardCoreSingleton> sSingletons = new List<HardCoreSingleton>();
 } // HardCoreSingleton
