@@ -1161,7 +1161,7 @@ namespace Precinct
                 {
                     if ((object)currentEmergency.Get<Row>("location") == (object)desiredLocation)
                     {
-                        if (locations.Count == 1)
+                        if (locations.All(loc => currentEmergencies.Exists(ce => (object)ce.Get<Row>("location") == (object)loc)))
                         {
                             ServerDeck.Discard("eventDeck", drawnEventCard, state.state);
                             _DrawEventCard(state); // draw another card! Could cause infinite loop!
@@ -2043,6 +2043,7 @@ namespace Precinct
             List<Row> players = ((Query)state.state["players"]).Get();
             Row nextPlayer = null;
             int date = (int)((Query)state.state["game"]).First().Get<Number>("date");
+            bool escaped = false;
             int position = 0;
             foreach (Row player in players)
             {
@@ -2058,6 +2059,7 @@ namespace Precinct
                             if (murdererHood == 0)
                             {
                                 _AddForProcessing(state, "GAME_OVER\\escaped");
+                                escaped = true;
                                 _AddForProcessing(state, "PHASE\\gameover");
                             }
                             else
@@ -2074,7 +2076,7 @@ namespace Precinct
                 position++;
             }
 
-            if (date != 22)
+            if (date != 22 && !escaped)
             {
                 _AddForProcessing(state, "CLEAR_FRESH_POLICE_CARDS");
                 _AddForProcessing(state, "SET_PLAYER_TURN\\" + (string)nextPlayer.Get<Text>("playerID"));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using GaldaTec;
 using GaldaTec.RulesEngine;
 using HardCore.Blackboard;
@@ -87,6 +88,19 @@ namespace Precinct.Tests.Rules {
 			Assert.Equal(last, server.GetFinalEventIndex());
 			Assert.Equal(g.Client.GetSaveData(), server.FullUpdate(-1));
 			Assert.Equal(before, g.ServerFingerprint());
+		}
+
+		[Fact]
+		public void EventCardWhoseLocationsAllHaveEmergenciesIsDiscardedForAnother() {
+			var g = Begun();
+			var server = new ServerGame(new Precinct_EventProcessor(), OfflineGame.GameData, new Precinct_Init(), g.Client.GetServerCustodian());
+			server.Init(g.Client.GetSaveData(), g.Client.GetEventsData());
+			GameState state = server.GetState();
+			Row card = state.staticData.data["eventCards"].Get().First(c => (string)c.Get<Text>("type") != "special" && ((List<Row>)c.Get<Group<Row>>("location")).Count > 1);
+			foreach(Row location in (List<Row>)card.Get<Group<Row>>("location")) state.state["currentEmergencies"].New()["location"] = location;
+			state.state["game"].First()["drawnEventCard"] = card;
+			// With no free location left the server must draw another card, not look for one for ever.
+			Assert.True(Task.Run(() => new Precinct_DoIt().JustDoIt("a", -1, "server_SECOND_HALF_OF_DRAW_EVENT", state)).Wait(10000));
 		}
 
 		[Fact]
