@@ -35,9 +35,12 @@ public class IntuitionDialog : AbstractModalDialog
 		// First assumes exactly one row has this index.
 		Row cardInfo = data["eventCards"].Where("index", peekCard).First();
 		GameObject newCardObject = InstantiateEventCard(cardInfo);
-		RectTransform cardObject = newCardObject.transform as RectTransform;
-		// If no prefab matched, InstantiateEventCard returns null and this line throws.
-		AnchorObject(cardObject, widgetParent);
+		// If no prefab matched, InstantiateEventCard returns null and the dialog opens without a card.
+		if (newCardObject != null)
+		{
+			RectTransform cardObject = newCardObject.transform as RectTransform;
+			AnchorObject(cardObject, widgetParent);
+		}
 
 		// open the dialog
 		Vector2 position = UI.Instance.GameplayScreen.GetPlayerPortraitPosition(policeId);

@@ -34,9 +34,12 @@ public class LeaveBuryDialog : AbstractModalDialog
 		int peekCard = (int)(float)state.state["game"].First().Get<Number>("peekCard");
 		Row cardInfo = data["eventCards"].Where("index", peekCard).First();
 		GameObject newCardObject = InstantiateEventCard(cardInfo);
-		RectTransform cardObject = newCardObject.transform as RectTransform;
-		// A null card from an unknown special tag makes this line throw.
-		AnchorObject(cardObject, widgetParent);
+		// A null card from an unknown special tag leaves the dialog without a card.
+		if (newCardObject != null)
+		{
+			RectTransform cardObject = newCardObject.transform as RectTransform;
+			AnchorObject(cardObject, widgetParent);
+		}
 
 		// open the dialog
 		Vector2 position = UI.Instance.GameplayScreen.GetPlayerPortraitPosition(policeId);

@@ -49,8 +49,10 @@ public class SurveillanceDialog : AbstractModalDialog
 
         // The cards are anchored after they are created, so their layout is set before they enter
         // the parent.
-        AnchorObject(eventCardPrefab_A.GetComponent<RectTransform>(), leftParent);
-        AnchorObject(eventCardPrefab_B.GetComponent<RectTransform>(), rightParent);
+        if (eventCardPrefab_A != null)
+            AnchorObject(eventCardPrefab_A.GetComponent<RectTransform>(), leftParent);
+        if (eventCardPrefab_B != null)
+            AnchorObject(eventCardPrefab_B.GetComponent<RectTransform>(), rightParent);
 
         Open(UI.Instance.DrawnPoliceCardPosition);
     }
@@ -100,8 +102,7 @@ public class SurveillanceDialog : AbstractModalDialog
 
     /// <summary>
     /// Special cards become a memo or an incident widget, and every other type becomes an emergency
-    /// widget. A special key that matches neither returns null, and the AnchorObject call after it
-    /// will then fail.
+    /// widget. A special key that matches neither returns null, and that card is then left out.
     /// </summary>
     private GameObject InstantiateEventCard(Row cardInfo)
     {
