@@ -35,8 +35,9 @@ namespace HardCore.Unity.Math
 		
 		public static UnityEngine.Rect FromBoundsXY(UnityEngine.Bounds bounds)
 		{
-			// Same as Bounds.BoundsXYRect: y arguments swapped, giving a negative height.
-			return UnityEngine.Rect.MinMaxRect(bounds.min.x, bounds.max.y, bounds.max.x, bounds.min.y);
+			// Same as Bounds.BoundsXYRect: min.y as the min argument and max.y as the max, so the
+			// Rect has a non-negative height.
+			return UnityEngine.Rect.MinMaxRect(bounds.min.x, bounds.min.y, bounds.max.x, bounds.max.y);
 		}
 	}
 }
