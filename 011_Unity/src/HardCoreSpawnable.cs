@@ -99,8 +99,17 @@ public class HardCoreSpawnable : MonoBehaviour
     private static void FindSupervisors(System.Reflection.Assembly assembly)
     {
         // Every concrete Supervisor subclass needs a SlaveAttribute; if two name the same
-        // component type, the last one scanned wins.
-        foreach (var supervisorType in assembly.GetTypes().Where(t => typeof(Supervisor).IsAssignableFrom(t) && !t.IsAbstract))
+        // component type, the last one scanned wins. Types that fail to load are skipped.
+        Type[] types;
+        try
+        {
+            types = assembly.GetTypes();
+        }
+        catch (System.Reflection.ReflectionTypeLoadException ex)
+        {
+            types = ex.Types.Where(t => t != null).ToArray();
+        }
+        foreach (var supervisorType in types.Where(t => typeof(Supervisor).IsAssignableFrom(t) && !t.IsAbstract))
         {
             var attributes = supervisorType.GetCustomAttributes(typeof(SlaveAttribute), false);
             Debug.Assert(attributes.Length > 0,
