@@ -25,7 +25,7 @@ namespace HardCore.Blackboard
 		{
 			value = row;
 			// Ids are copied from the row at creation; a null row stores Spuid.Null for all three.
-			if( value != null ) { Spuid databaseSpuid = value.Table.Database.Spuid, tableSpuid = value.Table.Spuid, rowSpuid = value.Spuid; database = databaseSpuid; table = tableSpuid; this.row = rowSpuid; }
+			if( value != null ) { database = value.Table.Database.Spuid; table = value.Table.Spuid; this.row = value.Spuid; }
 			else { database = Spuid.Null; table = Spuid.Null; this.row = Spuid.Null; }
 		}
 
@@ -107,8 +107,7 @@ namespace HardCore.Blackboard
 			{
 				Database databaseValue = baseElements.Get<Database>( database );
 				Table tableValue = databaseValue != null ? databaseValue.GetTable( table ) : null;
-				Row rowValue = tableValue != null ? tableValue[row] : null;
-				value = rowValue;
+				value = tableValue != null ? tableValue[row] : null;
 				if( value == null ) { Debug.Log( Channels.Serialization | Channels.Resolution, () => string.Format( "Refresh cleared value from base elements: {0}\n\t{1}", baseElements, this ) ); resolveWorkshop.RequiresResolution( this ); }
 			}
 		}
