@@ -123,7 +123,7 @@ namespace GaldaTec.OnlineClientInterface
 
 		public string GetStateForLocalSave()
 		{
-			int lpi100 = (int) (float) (float) ((Query) client.DebugGetState ().state ["Global"]).First ().Get<Number> ("lastProcessedIndex");
+			int lpi100 = (int) (float) client.DebugGetState ().state ["Global"].First ().Get<Number> ("lastProcessedIndex");
 			string debugString = " >>>>>>>>>>>>>>>>>>>>>>>>SAVING LPI as  " + lpi100;
 			HardCore.Debug.Log(Channel.OnlineClient, debugString);
 
@@ -369,7 +369,7 @@ namespace GaldaTec.OnlineClientInterface
 		public GameState InitFromLocalSave(string serial)
 		{
 			game.ReceiveFullPartialState(serial);
-			lastEventReceived = (int) (float) (float) ((Query) game.GetState().state  ["Global"]).First().Get<Number>("lastProcessedIndex");
+			lastEventReceived = (int) (float) game.GetState().state  ["Global"].First().Get<Number>("lastProcessedIndex");
 
 			HardCore.Debug.Log (Channel.OnlineClient, ">>>>>>>>>>>>>>>>>>>>>>>>> INIT FROM LOCAL SAVE:" + lastEventReceived + "<<<<<<<<<<<<<<<<<<");
 			return game.GetState();
