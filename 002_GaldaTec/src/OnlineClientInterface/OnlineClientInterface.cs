@@ -123,8 +123,8 @@ namespace GaldaTec.OnlineClientInterface
 
 		public string GetStateForLocalSave()
 		{
-			int lpi100 = (int) (float) client.DebugGetState ().state ["Global"].First ().Get<Number> ("lastProcessedIndex");
-			string debugString = " >>>>>>>>>>>>>>>>>>>>>>>>SAVING LPI as  " + lpi100;
+			int lastProcessedIndex = (int) (float) client.DebugGetState ().state ["Global"].First ().Get<Number> ("lastProcessedIndex");
+			string debugString = " >>>>>>>>>>>>>>>>>>>>>>>>SAVING LPI as  " + lastProcessedIndex;
 			HardCore.Debug.Log(Channel.OnlineClient, debugString);
 
 			return client.GetStateForLocalSave ();
