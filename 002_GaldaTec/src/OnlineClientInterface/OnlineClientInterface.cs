@@ -700,21 +700,21 @@ namespace Unity.IO.Compression
 		public void GetBlock(DeflateInput input, OutputBuffer output, bool isFinal)
 		{
 			System.Diagnostics.Debug.Assert(output != null);
-			System.Diagnostics.Debug.Assert(output.FreeBytes >= 5);
+			System.Diagnostics.Debug.Assert(output.FreeBytes >= PaddingSize);
 
 			Int32 count = 0;
 
 			// Make the block size large enough to avoid header overhead
 			if (input != null)
 			{
-				count = System.Math.Min(input.Count, output.FreeBytes - 5 - output.BitsInBuffer);
+				count = System.Math.Min(input.Count, output.FreeBytes - PaddingSize - output.BitsInBuffer);
 
 				// We have to limit uncompressed blocks to 64K on the platforms
 				// that have 16-bit integers.  Rather than test for this condition,
 				// always limit the block size to 64K-4.
-				if (count > (MaxUncompressedBlockSize - 5))
+				if (count > (MaxUncompressedBlockSize - PaddingSize))
 				{
-					count = (MaxUncompressedBlockSize - 5);
+					count = (MaxUncompressedBlockSize - PaddingSize);
 				}
 			}
 			// Write block (1 Bit = isFinal, 2 Bits = NoComp = 0)
