@@ -395,7 +395,7 @@ namespace GaldaTec.CloudDB
                 var code = new GameCode ((string)data ["gameCode"]);
                 var lastTime = BrainCloudTime.GetDateTime (gameNode["updatedAt"].AsLong);
 
-                var data2 = "";
+                var statusData = "";
                 int? playerIndex = null, myIndex = null;
                 var status = data ["status"];
                 if (status != null) 
@@ -405,16 +405,16 @@ namespace GaldaTec.CloudDB
                     {
                         // Throws, and so returns null, if the part before '~' is not an integer.
                         playerIndex = int.Parse (parts [0]);
-                        data2 = parts [1];
+                        statusData = parts [1];
                     }
                     else 
                     {
-                        data2 = parts [0];
+                        statusData = parts [0];
                     }
                 }
                 else 
                 {
-                    data2 = "<status>";
+                    statusData = "<status>";
                 }
 
                 if (User != null) 
@@ -435,7 +435,7 @@ namespace GaldaTec.CloudDB
 
                 // If neither index is set, both are null, the values are equal and the game counts
                 // as my turn.
-                return new ClientGameDetails(name, code, data2, lastTime, myIndex == playerIndex);
+                return new ClientGameDetails(name, code, statusData, lastTime, myIndex == playerIndex);
             }
             catch(Exception e)
             {
