@@ -230,11 +230,11 @@ namespace HardCore {
     // Debug out the given string at provided verbosity
     public static void Log(object filter, Level level, StringDelegate str) {
       string channels = getFilterStr(filter);
-      string separator = string.Empty;
+      string activeChannels = string.Empty;
       // A filter of exactly "All" (any case) always logs, skipping both the per-channel switches
       // and the level check.
       if(channels.Equals(AllChannels, StringComparison.OrdinalIgnoreCase)) {
-        separator = channels.ToUpper();
+        activeChannels = channels.ToUpper();
       } else {
         string[] channelsArr = channels.Split(new char[] { FilterSeparator });
         foreach(string ch in channelsArr) {
@@ -243,7 +243,7 @@ namespace HardCore {
             // the current level; Always (0) passes at any setting, High (2) only when the level is
             // High.
             if(sChannels[ch] && (level <= sLogLevel)) {
-              separator += ch.ToUpper() + ChannelDelimiter;
+              activeChannels += ch.ToUpper() + ChannelDelimiter;
             }
           } else {
             // An unknown channel warns and includes the message text, so the delegate is evaluated
@@ -253,12 +253,12 @@ namespace HardCore {
         }
         // Trailing '+' is trimmed so "AI|Combat" with both on prints "AI+COMBAT"; an empty result
         // means nothing is written.
-        separator = separator.TrimEnd(ChannelDelimiter);
+        activeChannels = activeChannels.TrimEnd(ChannelDelimiter);
       }
-      if(separator.Length > 0) {
+      if(activeChannels.Length > 0) {
         // The message delegate is evaluated only here, so costly text is built only when at least
         // one channel passes.
-        sLogStream(string.Format("{0} {1} :: {2}", sLogPrefix(), separator, str()));
+        sLogStream(string.Format("{0} {1} :: {2}", sLogPrefix(), activeChannels, str()));
       }
     }
 
