@@ -52,9 +52,9 @@ public class HardCoreBuildInfoDisplay : MonoBehaviour
     }
 
     // Cached label style, rebuilt whenever the label size changes.
-    private static GUIStyle __sLabelStyle;
-    private static float __sLabelWidth;
-    private static float __sLabelHeight;
+    private static GUIStyle sLabelStyle;
+    private static float sLabelWidth;
+    private static float sLabelHeight;
     private static GUIStyle LabelStyle(Rect rect)
     {
         return LabelStyle(rect.width, rect.height);
@@ -64,19 +64,19 @@ public class HardCoreBuildInfoDisplay : MonoBehaviour
     {
         // OnGUI runs several times per frame, so the style is rebuilt only when the label size
         // changes.
-        if (__sLabelStyle == null || __sLabelWidth != width || __sLabelHeight != height)
+        if (sLabelStyle == null || sLabelWidth != width || sLabelHeight != height)
         {
-            __sLabelStyle = new GUIStyle(GUI.skin.textField);
+            sLabelStyle = new GUIStyle(GUI.skin.textField);
             // Padding is 3% of width and 5% of height, rounded up; a 38-pixel-high label gets 2
             // pixels top and bottom and a 29-point font.
             var paddingWidth = Mathf.CeilToInt(width*0.03f);
             var paddingHeight = Mathf.CeilToInt(height*0.05f);
-            __sLabelStyle.padding = new RectOffset(paddingWidth, paddingWidth, paddingHeight, paddingHeight);
-            __sLabelStyle.fontSize = Mathf.CeilToInt(height * 0.75f);
-            __sLabelWidth = width;
-            __sLabelHeight = height;
+            sLabelStyle.padding = new RectOffset(paddingWidth, paddingWidth, paddingHeight, paddingHeight);
+            sLabelStyle.fontSize = Mathf.CeilToInt(height * 0.75f);
+            sLabelWidth = width;
+            sLabelHeight = height;
         }
         
-        return __sLabelStyle;
+        return sLabelStyle;
     }
 }
