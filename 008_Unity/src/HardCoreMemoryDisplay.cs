@@ -473,7 +473,7 @@ public class HardCoreMemoryDisplay
 			// throwing.
 			return index < typeDisplay.Count
 					   ? typeDisplay[index]
-					   : (bool) false;
+					   : false;
 		}
 		set
 		{
@@ -498,7 +498,7 @@ public class HardCoreMemoryDisplay
 					// Pads with false up to and including index; e.g. count 2 and index 4 adds 3
 					// entries.
 					int count = index - typeDisplay.Count + 1;
-					typeDisplay.AddRange(Enumerable.Repeat((bool) false, count));
+					typeDisplay.AddRange(Enumerable.Repeat(false, count));
 				}
 				typeDisplay[index] = value;
 			}
