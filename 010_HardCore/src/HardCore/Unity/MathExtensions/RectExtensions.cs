@@ -379,12 +379,12 @@ namespace HardCore.Unity.MathExtensions
         {
             // Same per-edge intersection as ClampToNormalized. With no overlap, the width or
             // height comes out negative rather than zero.
-            float xMin2 = Mathf.Max(rect.xMin, clamp.xMin);
-            float xMax2 = Mathf.Min(rect.xMax, clamp.xMax);
-            float yMin2 = Mathf.Max(rect.yMin, clamp.yMin);
-            float yMax2 = Mathf.Min(rect.yMax, clamp.yMax);
+            float xMin = Mathf.Max(rect.xMin, clamp.xMin);
+            float xMax = Mathf.Min(rect.xMax, clamp.xMax);
+            float yMin = Mathf.Max(rect.yMin, clamp.yMin);
+            float yMax = Mathf.Min(rect.yMax, clamp.yMax);
 
-            return Rect.MinMaxRect(xMin2, yMin2, xMax2, yMax2);
+            return Rect.MinMaxRect(xMin, yMin, xMax, yMax);
         }
     }
 }
