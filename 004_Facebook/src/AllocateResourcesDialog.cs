@@ -214,8 +214,8 @@ public class AllocateResourcesDialog : AbstractModalDialog, IPoliceCardDialog
 
     int SortPlayers(Row left, Row right)
     {
-        string leftPort = left.Get<Text>("playerID");
-        string rightPort = right.Get<Text>("playerID");
-        return leftPort.CompareTo(rightPort);
+        string leftPlayerID = left.Get<Text>("playerID");
+        string rightPlayerID = right.Get<Text>("playerID");
+        return leftPlayerID.CompareTo(rightPlayerID);
     }
 }

@@ -15,9 +15,9 @@ public class BeginGamePopup : MonoBehaviour {
 			if (playerRow != null) {
 				var characterRow = playerRow.Get<HardCore.Blackboard.Row>("police");
 				if (characterRow != null) {
-					string playerId = characterRow.Get<HardCore.Blackboard.Text>("id");
-					var dragSprite = UI.Instance.Assets.GetDraggableBobbleHeadSprite(playerId);
-					var portraitSprite = UI.Instance.Assets.GetActivePlayerSprite(playerId);
+					string policeId = characterRow.Get<HardCore.Blackboard.Text>("id");
+					var dragSprite = UI.Instance.Assets.GetDraggableBobbleHeadSprite(policeId);
+					var portraitSprite = UI.Instance.Assets.GetActivePlayerSprite(policeId);
 					m_dragImage.sprite = dragSprite;
 					m_portraitImage.sprite = portraitSprite;
 				}

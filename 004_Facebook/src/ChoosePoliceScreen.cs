@@ -230,8 +230,8 @@ public class ChoosePoliceScreen : AbstractScreen {
     public void ShowCharacterCard(string policeId)
     {
         // policeId must match the id of some character card.
-        Row authCard = (Row)gameState.CurrentState.staticData.data["characterCards"].Where("id", (Value)policeId).First();
-        characterCard.SetInfoFromPolice(authCard);
+        Row policeRow = (Row)gameState.CurrentState.staticData.data["characterCards"].Where("id", (Value)policeId).First();
+        characterCard.SetInfoFromPolice(policeRow);
         characterCard.gameObject.SetActive(true);
 
         // Dragging stays blocked until HideCharacterCard turns it back on.

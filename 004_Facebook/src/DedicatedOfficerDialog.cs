@@ -21,8 +21,8 @@ public class DedicatedOfficerDialog : AbstractModalDialog
         // in list order is used.
         foreach (var officer in officers)
         {
-            var currentOfficer = officer.Get<Row>("location");
-            if (currentOfficer == null)
+            var officerLocation = officer.Get<Row>("location");
+            if (officerLocation == null)
             {
                 var status = (string)officer.Get<Text>("status");
                 if (status == "alive")

@@ -38,8 +38,8 @@ public class InvestigationDeckPopup : MonoBehaviour
 		RefreshActionButtons(game.CurrentState);
 		// The "knownCards_" key is suffixed with the deck name, so each deck reads its own entry
 		// from the game row.
-		var deckColor = (string)game.CurrentState.state["game"].First().Get<HardCore.Blackboard.Text>("knownCards_" + name);
-		deckWidget.BuildDeck(name, deckColor);
+		var knownCards = (string)game.CurrentState.state["game"].First().Get<HardCore.Blackboard.Text>("knownCards_" + name);
+		deckWidget.BuildDeck(name, knownCards);
 	}
 
 	public void OnEndMoveAndHandleButtonClicked()
