@@ -27,12 +27,12 @@ public class HostOptionsEntry : MonoBehaviour
     public void InitInfo(HostOptions ho, HardCore.Blackboard.Database db, string playerNumber, int userIndex)
     {
         parent = null;
-        var foo = ((Query)db["players"]).Where("playerID", playerNumber).First();
+        var player = ((Query)db["players"]).Where("playerID", playerNumber).First();
         var name = string.Empty;
-        if (foo == null || foo.Get<Row>("police") == null)
+        if (player == null || player.Get<Row>("police") == null)
             name = "No Character";
         else
-            name = foo.Get<Row>("police").Get<HardCore.Blackboard.Text>("id");
+            name = player.Get<Row>("police").Get<HardCore.Blackboard.Text>("id");
 
         PoliceFace.sprite = UI.Instance.Assets.GetOtherPlayerSprite(name);
         PoliceName.text = name;

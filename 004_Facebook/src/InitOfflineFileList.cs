@@ -45,11 +45,11 @@ public class InitOfflineFileList : MonoBehaviour
         {
 
             // Each entry is a title and an optional description, separated by a backslash.
-            string[] foo = info[i].Split(new char[] { '\\' });
+            string[] parts = info[i].Split(new char[] { '\\' });
             string title = "";
             string desc = "";
 
-            title = foo[0];
+            title = parts[0];
             
 
             // Titles containing '~' are left out, but i still advances, so each button keeps its
@@ -62,9 +62,9 @@ public class InitOfflineFileList : MonoBehaviour
             go.transform.SetParent(ListRoot.transform, false);
 
             OfflineGameButton script = go.GetComponent<OfflineGameButton>();
-            if (foo.Length > 1)
+            if (parts.Length > 1)
             {
-                desc = foo[1];
+                desc = parts[1];
             }
 
             script.Init(this, i, title, desc);
