@@ -243,8 +243,8 @@ public class DraggablePlayerWidget : DraggableWidget, IDragDropTarget
 		{
 			if (selectedWidget != null)
 			{
-				int toUnchooseIndex2 = selectedWidget.Index;
-				var command = "UNCHOOSE_POLICE\\player" + (toUnchooseIndex2 == -1 ? -1 : toUnchooseIndex2 + 1);
+				int toUnchooseIndex = selectedWidget.Index;
+				var command = "UNCHOOSE_POLICE\\player" + (toUnchooseIndex == -1 ? -1 : toUnchooseIndex + 1);
 				UI.Instance.GameplayScreen.ChoosePoliceScreen.DebugLog(()=>"MayI: " + command);
 				if (gameplayScreen.PleaseMayI(command)) {
 					UI.Instance.GameplayScreen.ChoosePoliceScreen.DebugLog(()=>"Set: " + command);
