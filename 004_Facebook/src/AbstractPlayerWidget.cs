@@ -209,7 +209,7 @@ public abstract class AbstractPlayerWidget : MonoBehaviour
             foreach (Row card in cards)
             {
                 // Matches the card's "index" field, not its position in the hand.
-                int index = (int)(Number)card.Get<Number>("index");
+                int index = (int)card.Get<Number>("index");
 
                 if (index == cardIndex)
                 {
@@ -282,7 +282,7 @@ public abstract class AbstractPlayerWidget : MonoBehaviour
     /// </summary>
     public Tuple<string, int> GetIdAndIndexForCard(Row card)
     {
-        int index = (int)(Number)card.Get<Number>("index");
+        int index = (int)card.Get<Number>("index");
 
         // Search is necessary because cache can sometimes by stale due to pull/push state updates from effects.
         string playerId = cachedPlayerInfo.Get<Text>("playerID");
@@ -294,7 +294,7 @@ public abstract class AbstractPlayerWidget : MonoBehaviour
             int searchIndex = 0;
             foreach (Row c in cards)
             {
-                int i = (int)(Number)c.Get<Number>("index");
+                int i = (int)c.Get<Number>("index");
 
                 if (i == index)
                 {
@@ -323,7 +323,7 @@ public abstract class AbstractPlayerWidget : MonoBehaviour
                 continue;
             }
 
-            int index = (int)(Number)card.Get<Number>("index");
+            int index = (int)card.Get<Number>("index");
 
             string[] possibleActions = new string[] 
                             { 

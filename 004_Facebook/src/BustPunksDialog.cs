@@ -212,7 +212,7 @@ public class BustPunksDialog : AbstractMainDialog
                 if (!didBust)
                 {
                     didBust = true;
-                    MoveToPartTwo(bustChance, (int)(GetPunkCount(gameState.CurrentState)));
+                    MoveToPartTwo(bustChance, GetPunkCount(gameState.CurrentState));
                 }
                 else
                 {
@@ -658,8 +658,8 @@ public class BustPunksDialog : AbstractMainDialog
         // BUST_ATTEMPTS_FINALIZED.
         finalBustAttempts = 0;
         didBust = true;
-        punksRemaining = (int)GetPunkCount(gameState.CurrentState);
-        MoveToPartTwo(bustChance, (int)GetPunkCount(gameState.CurrentState));
+        punksRemaining = GetPunkCount(gameState.CurrentState);
+        MoveToPartTwo(bustChance, GetPunkCount(gameState.CurrentState));
     }
 
     void ResizePunkLayout()

@@ -230,7 +230,7 @@ public class ChoosePoliceScreen : AbstractScreen {
     public void ShowCharacterCard(string policeId)
     {
         // policeId must match the id of some character card.
-        Row policeRow = (Row)gameState.CurrentState.staticData.data["characterCards"].Where("id", (Value)policeId).First();
+        Row policeRow = gameState.CurrentState.staticData.data["characterCards"].Where("id", (Value)policeId).First();
         characterCard.SetInfoFromPolice(policeRow);
         characterCard.gameObject.SetActive(true);
 

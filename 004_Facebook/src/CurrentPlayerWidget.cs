@@ -70,7 +70,7 @@ public class CurrentPlayerWidget : AbstractPlayerWidget
             List<Row> currentEmergencies = state.state["currentEmergencies"].Get();
             foreach (var emergency in currentEmergencies)
             {
-                string connectedAction = "CONNECTED\\" + (int)(Number)emergency.Get<Row>("card").Get<Number>("index");
+                string connectedAction = "CONNECTED\\" + (int)emergency.Get<Row>("card").Get<Number>("index");
                 if (gameplayScreen.PleaseMayI(connectedAction, state))
                 {
                     isDonutOrSkillPossible = true;

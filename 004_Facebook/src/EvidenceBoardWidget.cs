@@ -30,7 +30,7 @@ public class EvidenceBoardWidget : MonoBehaviour {
     /// index; a missing cluesFound list clears them all.
     /// </summary>
     public void Create(Row game) {
-        Group<Row> cluesFound = (Group<Row>)game.Get<Group<Row>>("cluesFound");
+        Group<Row> cluesFound = game.Get<Group<Row>>("cluesFound");
         if (cluesFound != null) {
             List<Row> castCluesFound = (List<Row>)cluesFound;
             foreach (EvidenceCardWidget card in evidenceCards) {
