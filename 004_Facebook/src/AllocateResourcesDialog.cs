@@ -92,8 +92,7 @@ public class AllocateResourcesDialog : AbstractModalDialog, IPoliceCardDialog
                 if ( !processedA )
                 {
                     processedA = true;
-                    UnityGameState _US = UI.Instance.GameState;
-                    _US.SetCommand( commandB );
+                    UI.Instance.GameState.SetCommand( commandB );
                 }
                 else
                     UI.Instance.GameplayScreen.ModalDialogHandler.DismissCurrentDialog();
