@@ -63,7 +63,7 @@ public class FailConditionsWidget : MonoBehaviour
 	public int GetDaysLeft(int date)
 	{
 		// Day 1 gives 21 days left and day 21 gives 1; later dates give zero or negative values.
-		int daysLeft = 21 - date + 1;
+		int daysLeft = CreateGameValues.TotalDays - date + 1;
 		return daysLeft;
 	}
 

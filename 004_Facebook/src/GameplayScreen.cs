@@ -193,7 +193,7 @@ public class GameplayScreen : MonoBehaviour
     {
         bool isOnlineMode = UI.Instance.FlowMan.OnlineMode;
         this.chatButton.SetActive(isOnlineMode);
-        this.hostOptionsButton.SetActive(isOnlineMode && UI.Instance.GameplayScreen.MyTeam == 1);
+        this.hostOptionsButton.SetActive(isOnlineMode && UI.Instance.GameplayScreen.MyTeam == (int)Precinct.Team.Police);
 
         this.shuffleHandler.gameObject.SetActive(false);
         this.beginGamePopup.SetActive(false);
@@ -285,7 +285,7 @@ public class GameplayScreen : MonoBehaviour
     {
         if (team == "ALL")
         {
-            this.myTeam = -1;
+            this.myTeam = (int)Precinct.Team.None;
         }
         else
         {
