@@ -34,11 +34,11 @@ public class MainDialogPoliceCard : DraggableWidget, IDragDropTarget
 		this.raycastTarget = base.GetComponent<Graphic>();
 		this.onDragBeginExt = new DraggableWidget.DragDelegate(this.OnDragBegin);
 		this.onDragEndExt = new DraggableWidget.DragDelegate(this.OnDragEnd);
-		string info = (string)cardInfo.Get<HardCore.Blackboard.Text>("type");
-		string sprite = (string)cardInfo.Get<HardCore.Blackboard.Text>("icon");
+		string type = (string)cardInfo.Get<HardCore.Blackboard.Text>("type");
+		string icon = (string)cardInfo.Get<HardCore.Blackboard.Text>("icon");
 		int iconCount = (int)((float)cardInfo.Get<Number>("iconcount"));
-		this.cardImage.sprite = UI.Instance.Assets.GetPoliceCardInfo(info).sprite;
-		this.iconImage.sprite = UI.Instance.Assets.GetPoliceCardIconSprite(sprite, iconCount);
+		this.cardImage.sprite = UI.Instance.Assets.GetPoliceCardInfo(type).sprite;
+		this.iconImage.sprite = UI.Instance.Assets.GetPoliceCardIconSprite(icon, iconCount);
 	}
 
 	public void RouteAddCardToParent(PoliceCardDragGhost card)

@@ -95,11 +95,11 @@ public class OfficerAssistanceDialog : AbstractModalDialog
             UnityGameState gameState = UI.Instance.GameState;
             
             // pop the command being sent from the list
-            string name = commandsToSend[0];
-            gameState.SetCommand(name);
+            string command = commandsToSend[0];
+            gameState.SetCommand(command);
             // Removes the first equal string. Duplicate commands are still sent once each, in
             // order.
-            commandsToSend.Remove(name);
+            commandsToSend.Remove(command);
         }
     }
 
@@ -157,7 +157,7 @@ public class OfficerAssistanceDialog : AbstractModalDialog
         Row game = state["game"].First();
         List<Row> officers = state["officers"].Get();
 
-        bool allOfficersMoved = false;
+        bool anyOfficerMoved = false;
 
         foreach (var officer in officers)
         {
@@ -170,10 +170,10 @@ public class OfficerAssistanceDialog : AbstractModalDialog
 
             if(officerDestination != officerLocation)
             {
-                allOfficersMoved = true;
+                anyOfficerMoved = true;
             }
         }
 
-        return allOfficersMoved;
+        return anyOfficerMoved;
     }
 }

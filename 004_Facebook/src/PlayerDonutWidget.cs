@@ -35,14 +35,14 @@ public class PlayerDonutWidget : AbstractSkillWidget, UnityEngine.EventSystems.I
         GameplayScreen gameplayScreen = UI.Instance.GameplayScreen;
         // Compared by reference below, so "current player" means the very same row object, not an
         // equal one.
-        HardCore.Blackboard.Row blackboard = ((HardCore.Blackboard.Query)state.state["game"]).First().Get<HardCore.Blackboard.Row>("currentPlayer");
+        HardCore.Blackboard.Row currentPlayer = ((HardCore.Blackboard.Query)state.state["game"]).First().Get<HardCore.Blackboard.Row>("currentPlayer");
         int num = (int)playerInfo.Get<HardCore.Blackboard.Number>("donuts");
         this.highlight.SetActive(false);
         this.commitButton.SetActive(false);
         this.uncommitButton.SetActive(false);
         // Committed donuts are subtracted only for the current player; other players show their
         // raw donut count.
-        if (object.ReferenceEquals(blackboard, playerInfo)) {
+        if (object.ReferenceEquals(currentPlayer, playerInfo)) {
             HardCore.Blackboard.Number number = ((HardCore.Blackboard.Query)state.state["game"]).First().Get<HardCore.Blackboard.Number>("committedDonuts");
             // A missing committedDonuts value leaves the count unchanged. Example: 5 donuts with 2
             // committed shows 3.
@@ -61,7 +61,7 @@ public class PlayerDonutWidget : AbstractSkillWidget, UnityEngine.EventSystems.I
             }
         }
         this.countText.text = num.ToString();
-        this.greyObject.SetActive(!object.ReferenceEquals(blackboard, playerInfo));
+        this.greyObject.SetActive(!object.ReferenceEquals(currentPlayer, playerInfo));
     }
     public override void ProcessEvent(string[] tokens, HardCore.Blackboard.Database state) {
     }

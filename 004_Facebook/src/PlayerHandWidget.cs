@@ -517,17 +517,17 @@ public class PlayerHandWidget : MonoBehaviour
 
 		foreach(var card in cards)
 		{
-			var index = (string)card.CardInfo.Get<Text>("type");
+			var type = (string)card.CardInfo.Get<Text>("type");
 			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
 
 			// Only air support cards can light up. The card already chosen in the air support
 			// dialog stays unlit, while the other air support cards light up if any one of the air
 			// support requests is allowed.
-			if(index != "airsupport")
+			if(type != "airsupport")
 			{
 				card.SetHighlight(false);
 			}
-			else if(index == "airsupport" && cardIndex != selectedIndex)
+			else if(type == "airsupport" && cardIndex != selectedIndex)
 			{
 				var requests = new string[] 
 				{
@@ -554,7 +554,7 @@ public class PlayerHandWidget : MonoBehaviour
 					card.SetHighlight(false);
 				}
 			}
-			else if(index == "airsupport" && cardIndex == selectedIndex)
+			else if(type == "airsupport" && cardIndex == selectedIndex)
 			{
 				card.SetHighlight(false);
 			}

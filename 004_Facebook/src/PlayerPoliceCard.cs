@@ -191,11 +191,11 @@ public class PlayerPoliceCard : DraggableWidget, IEquatable<int> {
     int iconCount = (int)(float)cachedCardInfo.Get<Number>("iconcount");
 
     var info = UI.Instance.Assets.GetPoliceCardInfo(cardType);
-    var handInfo = UI.Instance.Assets.GetPoliceCardIconSprite(icon, iconCount);
+    var iconSprite = UI.Instance.Assets.GetPoliceCardIconSprite(icon, iconCount);
 
     portraitImage.sprite = info.sprite;
     titleText.text = info.displayName;
-    iconImage.sprite = handInfo;
+    iconImage.sprite = iconSprite;
     detailText.SetText(info.description);
     detailText.Close(0.0f);
     playButton.SetParent(this);
@@ -494,11 +494,11 @@ public class PlayerPoliceCard : DraggableWidget, IEquatable<int> {
       + "\\"
       + HandIndex;
 
-    string dropMinimaCommand = "COMMIT_REDIRECT_TRAFFIC\\" + index;
+    string redirectTrafficCommand = "COMMIT_REDIRECT_TRAFFIC\\" + index;
     // Highlights only the target that can accept this card now. The request command uses the hand
     // index and player id, while the others use the card's "index".
     if (UI.Instance.GameplayScreen.PleaseMayI(requestCommand)
-      || UI.Instance.GameplayScreen.PleaseMayI(dropMinimaCommand))
+      || UI.Instance.GameplayScreen.PleaseMayI(redirectTrafficCommand))
     {
       UI.Instance.GameplayScreen.MainDialogHandler.ActivateMainDialogDropTarget();
     }

@@ -173,10 +173,10 @@ public class SpecialEventData
         if (!string.IsNullOrEmpty(this.PunkCountParam))
         {
             // Retrieve our current number of punks
-            Row gameQuery = gameState.state["game"].First();
+            Row gameRow = gameState.state["game"].First();
             // Counts are stored as floats, and the cast truncates toward zero; for example, 2.7
             // gives 2. Returns null when PunkCountParam is empty.
-            currPunkCount = (int) (float) gameQuery.Get<Number>(this.PunkCountParam);
+            currPunkCount = (int) (float) gameRow.Get<Number>(this.PunkCountParam);
         }
 
         return currPunkCount;
@@ -189,12 +189,12 @@ public class SpecialEventData
         if (!string.IsNullOrEmpty(this.PunkCountParam))
         {
             // Retrieve our current number of punks
-            Row gameQuery = gameState.state["game"].First();
+            Row gameRow = gameState.state["game"].First();
 
             // Increment the punk count
-            gameQuery[this.PunkCountParam] = (float) gameQuery.Get<Number>(this.PunkCountParam) + adjust;
+            gameRow[this.PunkCountParam] = (float) gameRow.Get<Number>(this.PunkCountParam) + adjust;
 
-            currPunkCount = (int) (float) gameQuery.Get<Number>(this.PunkCountParam);
+            currPunkCount = (int) (float) gameRow.Get<Number>(this.PunkCountParam);
         }
 
         return currPunkCount;

@@ -44,15 +44,15 @@ public class SurveillanceDialog : AbstractModalDialog
         Row surveillanceCardInfo_A = staticData["eventCards"].Where("index", surveillanceCardIndex_A).First();
         Row surveillanceCardInfo_B = staticData["eventCards"].Where("index", surveillanceCardIndex_B).First();
 
-        GameObject eventCardPrefab_A = InstantiateEventCard(surveillanceCardInfo_A);
-        GameObject eventCardPrefab_B = InstantiateEventCard(surveillanceCardInfo_B);
+        GameObject eventCard_A = InstantiateEventCard(surveillanceCardInfo_A);
+        GameObject eventCard_B = InstantiateEventCard(surveillanceCardInfo_B);
 
         // The cards are anchored after they are created, so their layout is set before they enter
         // the parent.
-        if (eventCardPrefab_A != null)
-            AnchorObject(eventCardPrefab_A.GetComponent<RectTransform>(), leftParent);
-        if (eventCardPrefab_B != null)
-            AnchorObject(eventCardPrefab_B.GetComponent<RectTransform>(), rightParent);
+        if (eventCard_A != null)
+            AnchorObject(eventCard_A.GetComponent<RectTransform>(), leftParent);
+        if (eventCard_B != null)
+            AnchorObject(eventCard_B.GetComponent<RectTransform>(), rightParent);
 
         Open(UI.Instance.DrawnPoliceCardPosition);
     }
@@ -106,7 +106,7 @@ public class SurveillanceDialog : AbstractModalDialog
     /// </summary>
     private GameObject InstantiateEventCard(Row cardInfo)
     {
-        GameObject prefab = null;
+        GameObject eventCard = null;
 
         string cardType = (string)cardInfo.Get<Text>("type");
         if (cardType == "special")
@@ -114,14 +114,14 @@ public class SurveillanceDialog : AbstractModalDialog
             string specialKey = cardInfo.Get<Text>("special");
             if (UI.Instance.Assets.CardIsMemo(specialKey))
             {
-                prefab = Instantiate(memorandumCardPrefab);
-                EventCardMemorandumWidget memoWidget = prefab.GetComponent<EventCardMemorandumWidget>();
+                eventCard = Instantiate(memorandumCardPrefab);
+                EventCardMemorandumWidget memoWidget = eventCard.GetComponent<EventCardMemorandumWidget>();
                 memoWidget.SetInfo(cardInfo);
             }
             else if (UI.Instance.Assets.CardIsIncident(specialKey))
             {
-                prefab = Instantiate(incidentCardPrefab);
-                EventCardIncidentWidget incidentWidget = prefab.GetComponent<EventCardIncidentWidget>();
+                eventCard = Instantiate(incidentCardPrefab);
+                EventCardIncidentWidget incidentWidget = eventCard.GetComponent<EventCardIncidentWidget>();
                 incidentWidget.SetInfo(cardInfo);
             }
             else
@@ -131,12 +131,12 @@ public class SurveillanceDialog : AbstractModalDialog
         }
         else
         {
-            prefab = Instantiate(emergencyCardPrefab);
-            EventCardEmergencyWidget emergencyWidget = prefab.GetComponent<EventCardEmergencyWidget>();
+            eventCard = Instantiate(emergencyCardPrefab);
+            EventCardEmergencyWidget emergencyWidget = eventCard.GetComponent<EventCardEmergencyWidget>();
             emergencyWidget.SetInfo(UI.Instance.GameState.CurrentState, cardInfo, false);
         }
 
-        return prefab;
+        return eventCard;
     }
 
     #endregion

@@ -446,11 +446,11 @@ public class ZoomCameraController : MonoBehaviour, CameraAutoScroll.IHandler {
 		if( this.Focus != null ) {
 			// Focus height is placed between the two cameras, unclamped, to pick matching bounds,
 			// so a car outside that height range extrapolates.
-			float aspect = InverseLerpWithoutBounds(Camera1.transform.position.y, Camera2.transform.position.y, this.Focus.transform.position.y );
-			Rect focusBounds = Rect.MinMaxRect( Mathf.LerpUnclamped(dragBoundsHigh.xMin, dragBoundsLow.xMin, aspect),
-				Mathf.LerpUnclamped(dragBoundsHigh.yMin, dragBoundsLow.yMin, aspect),
-				Mathf.LerpUnclamped(dragBoundsHigh.xMax, dragBoundsLow.xMax, aspect),
-				Mathf.LerpUnclamped(dragBoundsHigh.yMax, dragBoundsLow.yMax, aspect));
+			float heightBlend = InverseLerpWithoutBounds(Camera1.transform.position.y, Camera2.transform.position.y, this.Focus.transform.position.y );
+			Rect focusBounds = Rect.MinMaxRect( Mathf.LerpUnclamped(dragBoundsHigh.xMin, dragBoundsLow.xMin, heightBlend),
+				Mathf.LerpUnclamped(dragBoundsHigh.yMin, dragBoundsLow.yMin, heightBlend),
+				Mathf.LerpUnclamped(dragBoundsHigh.xMax, dragBoundsLow.xMax, heightBlend),
+				Mathf.LerpUnclamped(dragBoundsHigh.yMax, dragBoundsLow.yMax, heightBlend));
 			this.focusPan = new Vector2(
 				Mathf.InverseLerp( focusBounds.xMin, focusBounds.xMax, this.Focus.transform.position.x )*2.0f-1.0f,
 				Mathf.InverseLerp( focusBounds.yMin, focusBounds.yMax, this.Focus.transform.position.z )*2.0f-1.0f
