@@ -29,9 +29,9 @@ public class OnlineGameButton : MonoBehaviour
             // On my turn, a status with exactly four '-' parts has its last part replaced by a
             // yellow marker. For example, "a-b-c-d" shows "a-b-c- YOUR TURN". Any other shape is
             // shown unchanged.
-            string[] foo = info.data.Split(new char[] { '-' });
-            if (foo.Length == 4)
-                status.text = "<size=40>" + foo[0] + "-" + foo[1] + "-" + foo[2] + "- </size><color=yellow>YOUR TURN</color>";
+            string[] parts = info.data.Split(new char[] { '-' });
+            if (parts.Length == 4)
+                status.text = "<size=40>" + parts[0] + "-" + parts[1] + "-" + parts[2] + "- </size><color=yellow>YOUR TURN</color>";
         }
 
 

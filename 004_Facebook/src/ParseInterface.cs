@@ -160,9 +160,9 @@ public class ParseInterface : MonoBehaviour
             else
             {
                 object results = t.Result[0];
-                var spot = results as string;
-                Debug.Log("License Plate" + spot.ToUpper());
-                success(spot.ToUpper());
+                var licensePlate = results as string;
+                Debug.Log("License Plate" + licensePlate.ToUpper());
+                success(licensePlate.ToUpper());
             }
         });
     }
@@ -258,15 +258,15 @@ public class ParseInterface : MonoBehaviour
                     if (result.ContainsKey("status"))
                     {
                         string status = result.Get<string>("status");
-                        string[] foo = status.Split(new char[] { '~' });
-                        if (foo.Length > 1)
+                        string[] parts = status.Split(new char[] { '~' });
+                        if (parts.Length > 1)
                         {
-                            turnNumber =  int.Parse(foo[0]);
-                            game.data = foo[1];
+                            turnNumber =  int.Parse(parts[0]);
+                            game.data = parts[1];
                         }
                         else
                         {
-                            game.data = foo[0];
+                            game.data = parts[0];
                         }
                     }
                     else

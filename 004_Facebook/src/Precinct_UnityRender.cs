@@ -33,9 +33,9 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
     }
 
     private Debug_UnityRenderer debugRender = null;
-    private Vector2 scroll = Vector2.zero;
-    private Vector2 scroll2 = Vector2.zero;
-    private Vector2 scroll3 = Vector2.zero;
+    private Vector2 logScroll = Vector2.zero;
+    private Vector2 buttonsScroll = Vector2.zero;
+    private Vector2 eventsScroll = Vector2.zero;
 
     private Precinct_MayI mayI = null;
     public Precinct_MayI MayI {
@@ -89,7 +89,7 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
 
         // The log content is a fixed 1000 pixels tall, so text past that height cannot be scrolled
         // to.
-        scroll = GUI.BeginScrollView (new Rect( EventsWidth , Height , Width+20 , EventsHeight ) , scroll , new Rect (0 , 0 , Width-100 , 1000));
+        logScroll = GUI.BeginScrollView (new Rect( EventsWidth , Height , Width+20 , EventsHeight ) , logScroll , new Rect (0 , 0 , Width-100 , 1000));
         GUI.Box (new Rect ( 0 , 0 , Width , 1000 ), string.Empty);
         GUI.Label (new Rect ( 0 , 0 , Width , 1000 ), debugRender.GetRenderBuffer ());
         GUI.EndScrollView ();
@@ -102,7 +102,7 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
         var buttons = debugRender.GetButtons ();
         // Content height grows by RowHeight per button, so an empty list gives a zero-height view
         // and nothing to scroll.
-        scroll2 = GUI.BeginScrollView (new Rect( DebugWidth , ButtonsY , Width+20 , ButtonsHeight ) , scroll2 , new Rect (0 , 0 , Width , buttons.Count * RowHeight));
+        buttonsScroll = GUI.BeginScrollView (new Rect( DebugWidth , ButtonsY , Width+20 , ButtonsHeight ) , buttonsScroll , new Rect (0 , 0 , Width , buttons.Count * RowHeight));
         for (int i = 0; i < buttons.Count; i++) {
             Rect rect = new Rect (0 , i * RowHeight , Width , RowHeight);
             // In release builds with the flag set, buttons are drawn as plain boxes so they show
@@ -116,7 +116,7 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
         GUI.EndScrollView ();
 
         var events = debugRender.GetEventQueue ();
-        scroll3 = GUI.BeginScrollView (new Rect( DebugWidth , Height , Width+20 , HalfHeight ) , scroll3 , new Rect (0 , 0 , Width , events.Count * Height));
+        eventsScroll = GUI.BeginScrollView (new Rect( DebugWidth , Height , Width+20 , HalfHeight ) , eventsScroll , new Rect (0 , 0 , Width , events.Count * Height));
         for (int i = 0; i < events.Count; i++) {
             // Each row is prefixed with its position in the queue, starting at 0.
             GUI.Box (new Rect (0 , i*Height , Width , Height), string.Empty + i +")"+ events[i]);
@@ -172,7 +172,7 @@ public class Precinct_UnityRender : MonoBehaviour, ClientRender {
         }
         // A value far past the content height pins the event list to its newest entry; IMGUI
         // clamps it to the real maximum.
-        scroll3.y = 100000;
+        eventsScroll.y = 100000;
     }
 
     public void YourTeamIs (string team) {

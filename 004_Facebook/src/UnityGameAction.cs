@@ -543,13 +543,13 @@ public abstract class UnityGameAction
             var diff = this.nodes[index2] - this.nodes[index1];
             // The blend target lies along the next leg, at most twice blendDist past node index1.
             var minDist = Mathf.Min(blendDist * 2f, diff.magnitude);
-            var final2 = this.nodes[index1] + (diff.normalized * minDist);
+            var blendTarget = this.nodes[index1] + (diff.normalized * minDist);
 
             // A factor of zero or less returns node index1 unchanged.
             if (blendFactor <= 0f)
                 return this.nodes[index1];
 
-            return this.nodes[index1] * (1f - blendFactor) + final2 * blendFactor;
+            return this.nodes[index1] * (1f - blendFactor) + blendTarget * blendFactor;
         }
     }
 

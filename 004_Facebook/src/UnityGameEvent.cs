@@ -227,18 +227,18 @@ public abstract class UnityGameEvent
             var initLocationName = behaviour.FindVehicle(gameState.state, target.name);
             // Only the first of the shortest routes is used. When there is none, no points are
             // gathered, and the event either teleports or does nothing.
-            var temp = Precinct.Helpers.ShortestRoutes(gameState, initLocationName, destination).FirstOrDefault();
+            var route = Precinct.Helpers.ShortestRoutes(gameState, initLocationName, destination).FirstOrDefault();
             var points = new List<Vector3>();
             var endDirections = new List<Vector3>();
-            if (temp != null)
+            if (route != null)
             {
                 // The route is reversed so it runs from the start location to the destination;
                 // Move below walks it backwards for the same reason.
-                temp.Reverse();
-                for (var i = 1; i < temp.Count; i++)
+                route.Reverse();
+                for (var i = 1; i < route.Count; i++)
                 {
-                    var prevRow = temp[i - 1];
-                    var curRow = temp[i];
+                    var prevRow = route[i - 1];
+                    var curRow = route[i];
 
                     if (i == 1)
                     {
@@ -267,22 +267,22 @@ public abstract class UnityGameEvent
                     var pos = locationManager[sharedRow.Get<HardCore.Blackboard.Text>("name")][string.Empty].position;
                     points.Add(pos);
 
-                    if (i >= temp.Count - 1)
+                    if (i >= route.Count - 1)
                     {
                         // Extra nodes replace the object's own slot at the destination, and the
                         // last node's facing supplies the candidate end directions.
                         if (additionalNodes != null && additionalNodes.Length > 0)
                         {
-                            // If every additional node were absent, temp2 would stay null here;
+                            // If every additional node were absent, lastNode would stay null here;
                             // the length check means at least one node is looked up.
-                            Transform temp2 = null;
+                            Transform lastNode = null;
                             foreach (var node in additionalNodes)
                             {
-                                temp2 = locationManager[node][string.Empty];
-                                points.Add(temp2.position);
+                                lastNode = locationManager[node][string.Empty];
+                                points.Add(lastNode.position);
                             }
-                            endDirections.Add(temp2.rotation * Vector3.forward);
-                            endDirections.Add(temp2.rotation * Vector3.back);
+                            endDirections.Add(lastNode.rotation * Vector3.forward);
+                            endDirections.Add(lastNode.rotation * Vector3.back);
                         }
                         else
                         {

@@ -47,9 +47,9 @@ public class UnityOnlineClient
 		}
 		
 		callbacks				= new PrecinctClientCallbacks();
-		PrecinctCloudCalls cs	= new PrecinctCloudCalls();
+		PrecinctCloudCalls cloudCalls	= new PrecinctCloudCalls();
 		cli						= new ClientInterface(
-			clientCustodian, this.eventProcessor, this.staticDataString, this.mayI, this.render, callbacks, cs,
+			clientCustodian, this.eventProcessor, this.staticDataString, this.mayI, this.render, callbacks, cloudCalls,
 			type,
 			photonAppId, photonAppAddress, photonAppName
 			);
