@@ -49,14 +49,14 @@ public class MainDialogDonutCard : DraggableWidget, IDragDropTarget
 	private void OnDragEnd(PointerEventData eventData)
 	{
 		this.raycastTarget.raycastTarget = true;
-		bool flag = true;
+		bool withdraw = true;
 		// A drop over nothing counts as a withdrawal.
 		if (eventData.pointerCurrentRaycast.gameObject)
 		{
 			ThreeModeDropTarget component = eventData.pointerCurrentRaycast.gameObject.GetComponent<ThreeModeDropTarget>();
 			if (component)
 			{
-				flag = false;
+				withdraw = false;
 				// Dropped on a three-mode target: the token stays committed and is placed in that
 				// target's content.
 				base.RectTransform.SetParent(component.ContentTransform, false);
@@ -64,7 +64,7 @@ public class MainDialogDonutCard : DraggableWidget, IDragDropTarget
 		}
 		// The drop target is deactivated before the removal request, whatever the outcome.
 		UI.Instance.GameplayScreen.MainDialogHandler.DeactivateMainDialogDropTarget();
-		if (flag)
+		if (withdraw)
 		{
 			UI.Instance.GameplayScreen.MainDialogHandler.RemoveDonut();
 		}

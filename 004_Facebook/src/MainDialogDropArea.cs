@@ -36,43 +36,43 @@ public class MainDialogDropArea : MonoBehaviour, IDragDropTarget
 		GameplayScreen gameplayScreen = UI.Instance.GameplayScreen;
 		// Commands are backslash-separated fields, e.g. player id and hand index as
 		// "REQUEST_ASSISTANCE_CARD\p1\3".
-		string text = "REQUEST_ASSISTANCE_CARD\\" + ghost.PlayerId + "\\" + ghost.HandIndex;
-		string text2 = string.Concat(new object[]
+		string assistanceCommand = "REQUEST_ASSISTANCE_CARD\\" + ghost.PlayerId + "\\" + ghost.HandIndex;
+		string redirectCommand = string.Concat(new object[]
 		{
 			"COMMIT_REDIRECT_TRAFFIC\\",
 			(int)((float)ghost.CardInfo.Get<Number>("index"))
 		});
 		// The assistance request is tried first; redirect traffic is only tried if that is
 		// refused. If both are refused, nothing is sent.
-		if (gameplayScreen.PleaseMayI(text))
+		if (gameplayScreen.PleaseMayI(assistanceCommand))
 		{
-			gameState.SetCommand(text);
+			gameState.SetCommand(assistanceCommand);
 		}
-		else if (gameplayScreen.PleaseMayI(text2))
+		else if (gameplayScreen.PleaseMayI(redirectCommand))
 		{
-			gameState.SetCommand(text2);
+			gameState.SetCommand(redirectCommand);
 		}
 	}
 
 	public void TryAddDonut()
 	{
-		string text = "COMMIT_DONUT";
+		string command = "COMMIT_DONUT";
 		UnityGameState gameState = UI.Instance.GameState;
 		GameplayScreen gameplayScreen = UI.Instance.GameplayScreen;
-		if (gameplayScreen.PleaseMayI(text))
+		if (gameplayScreen.PleaseMayI(command))
 		{
-			gameState.SetCommand(text);
+			gameState.SetCommand(command);
 		}
 	}
 
 	public void TryAddSwat()
 	{
-		string text = "COMMIT_SWAT_TEAM";
+		string command = "COMMIT_SWAT_TEAM";
 		UnityGameState gameState = UI.Instance.GameState;
 		GameplayScreen gameplayScreen = UI.Instance.GameplayScreen;
-		if (gameplayScreen.PleaseMayI(text))
+		if (gameplayScreen.PleaseMayI(command))
 		{
-			gameState.SetCommand(text);
+			gameState.SetCommand(command);
 		}
 	}
 

@@ -29,18 +29,18 @@ public class MainDialogOfficerCard : DraggableWidget
 	{
 		// Raycasts are restored before checking where the drop landed.
 		this.raycastTarget.raycastTarget = true;
-		bool flag = true;
+		bool withdraw = true;
 		if (eventData.pointerCurrentRaycast.gameObject)
 		{
 			ThreeModeDropTarget component = eventData.pointerCurrentRaycast.gameObject.GetComponent<ThreeModeDropTarget>();
 			if (component)
 			{
-				flag = false;
+				withdraw = false;
 				base.RectTransform.SetParent(component.ContentTransform, false);
 			}
 		}
 		UI.Instance.GameplayScreen.MainDialogHandler.DeactivateMainDialogDropTarget();
-		if (flag)
+		if (withdraw)
 		{
 			// A drop anywhere other than a three-mode target removes the officer.
 			UI.Instance.GameplayScreen.MainDialogHandler.RemoveOfficer();

@@ -112,18 +112,18 @@ public class MainDialogPoliceCard : DraggableWidget, IDragDropTarget
 		{
 			UnityGameState gameState = UI.Instance.GameState;
 			GameplayScreen gameplayScreen = UI.Instance.GameplayScreen;
-			string text = "UNCOMMIT_ASSISTANCE_CARD\\" + this.cachedPlayerId + "\\" + this.cachedHandIndex;
-			string text2 = "UNCOMMIT_REDIRECT_TRAFFIC\\" + this.cachedCardIndex;
-			if (gameplayScreen.PleaseMayI(text))
+			string assistanceCommand = "UNCOMMIT_ASSISTANCE_CARD\\" + this.cachedPlayerId + "\\" + this.cachedHandIndex;
+			string redirectCommand = "UNCOMMIT_REDIRECT_TRAFFIC\\" + this.cachedCardIndex;
+			if (gameplayScreen.PleaseMayI(assistanceCommand))
 			{
-				gameState.SetCommand(text);
+				gameState.SetCommand(assistanceCommand);
 				// Destroyed only if a command was accepted; otherwise it stays reparented under
 				// the dialog root.
 				UnityEngine.Object.Destroy(base.gameObject);
 			}
-			else if (gameplayScreen.PleaseMayI(text2))
+			else if (gameplayScreen.PleaseMayI(redirectCommand))
 			{
-				gameState.SetCommand(text2);
+				gameState.SetCommand(redirectCommand);
 				UnityEngine.Object.Destroy(base.gameObject);
 			}
 		}

@@ -47,19 +47,19 @@ public class MainDialogSwatCard : DraggableWidget, IDragDropTarget
 	private void OnDragEnd(PointerEventData eventData)
 	{
 		this.raycastTarget.raycastTarget = true;
-		bool flag = true;
+		bool withdraw = true;
 		if (eventData.pointerCurrentRaycast.gameObject)
 		{
 			ThreeModeDropTarget component = eventData.pointerCurrentRaycast.gameObject.GetComponent<ThreeModeDropTarget>();
 			if (component)
 			{
-				flag = false;
+				withdraw = false;
 				base.RectTransform.SetParent(component.ContentTransform, false);
 			}
 		}
 		// The target is deactivated before the removal request.
 		UI.Instance.GameplayScreen.MainDialogHandler.DeactivateMainDialogDropTarget();
-		if (flag)
+		if (withdraw)
 		{
 			// A drop anywhere other than a three-mode target withdraws the SWAT team.
 			UI.Instance.GameplayScreen.MainDialogHandler.RemoveSwat();

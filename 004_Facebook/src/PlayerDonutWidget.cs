@@ -36,7 +36,7 @@ public class PlayerDonutWidget : AbstractSkillWidget, UnityEngine.EventSystems.I
         // Compared by reference below, so "current player" means the very same row object, not an
         // equal one.
         HardCore.Blackboard.Row currentPlayer = ((HardCore.Blackboard.Query)state.state["game"]).First().Get<HardCore.Blackboard.Row>("currentPlayer");
-        int num = (int)playerInfo.Get<HardCore.Blackboard.Number>("donuts");
+        int donutCount = (int)playerInfo.Get<HardCore.Blackboard.Number>("donuts");
         this.highlight.SetActive(false);
         this.commitButton.SetActive(false);
         this.uncommitButton.SetActive(false);
@@ -47,7 +47,7 @@ public class PlayerDonutWidget : AbstractSkillWidget, UnityEngine.EventSystems.I
             // A missing committedDonuts value leaves the count unchanged. Example: 5 donuts with 2
             // committed shows 3.
             if (number != null) {
-                num -= (int)number;
+                donutCount -= (int)number;
             }
             // The highlight marks that either action is allowed, in any phase; the buttons
             // themselves appear only in the move phase.
@@ -60,7 +60,7 @@ public class PlayerDonutWidget : AbstractSkillWidget, UnityEngine.EventSystems.I
                 this.uncommitButton.SetActive(gameplayScreen.PleaseMayI("UNCOMMIT_DONUT"));
             }
         }
-        this.countText.text = num.ToString();
+        this.countText.text = donutCount.ToString();
         this.greyObject.SetActive(!object.ReferenceEquals(currentPlayer, playerInfo));
     }
     public override void ProcessEvent(string[] tokens, HardCore.Blackboard.Database state) {
@@ -104,12 +104,12 @@ public class PlayerDonutWidget : AbstractSkillWidget, UnityEngine.EventSystems.I
         GameplayScreen gameplayScreen = UI.Instance.GameplayScreen;
         string phase = (string)((HardCore.Blackboard.Query)gameState.CurrentState.state["game"]).First().Get<HardCore.Blackboard.Text>("phase");
         string key = "COMMIT_DONUT";
-        bool flag = gameplayScreen.PleaseMayI(key);
+        bool mayCommit = gameplayScreen.PleaseMayI(key);
         // Dragging is gated on COMMIT_DONUT permission but is only allowed in these three phases,
         // never in move.
-        bool flag2 = phase == "emergency" || phase == "bustpunks" || phase == "investigate";
+        bool dragPhase = phase == "emergency" || phase == "bustpunks" || phase == "investigate";
         // A live ghost blocks a second one, so each drag spawns at most one clone.
-        if (!this.cachedGhost && flag && flag2) {
+        if (!this.cachedGhost && mayCommit && dragPhase) {
             UnityEngine.Transform transform = UI.Instance.GameplayScreen.transform;
             UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(this.dragClone);
             UnityEngine.RectTransform rectTransform = gameObject.transform as UnityEngine.RectTransform;

@@ -10,12 +10,12 @@ public class PlayerSkillWidget : AbstractSkillWidget {
     [UnityEngine.SerializeField]
     private string skillId = string.Empty;
     public override void Create(GaldaTec.RulesEngine.GameState state, HardCore.Blackboard.Row playerInfo) {
-        HardCore.Blackboard.Row row = playerInfo.Get<HardCore.Blackboard.Row>("police");
-        int num = (int)row.Get<HardCore.Blackboard.Number>(this.skillId);
+        HardCore.Blackboard.Row police = playerInfo.Get<HardCore.Blackboard.Row>("police");
+        int baseSkill = (int)police.Get<HardCore.Blackboard.Number>(this.skillId);
         int playerSkill = Precinct.Helpers.GetPlayerSkill(playerInfo, "skill_" + this.skillId);
         // Equal values count as normal. Example: base 2 and level 3 shows the upgraded indicator
         // with 3.
-        if (playerSkill > num) {
+        if (playerSkill > baseSkill) {
             this.upgradedSkillIndicator.SetCount(playerSkill);
             this.upgradedSkillIndicator.SetActive(true);
             this.normalSkillIndicator.SetActive(false);
@@ -28,21 +28,21 @@ public class PlayerSkillWidget : AbstractSkillWidget {
     public override void ProcessEvent(string[] tokens, HardCore.Blackboard.Database state) {
         // Events always refresh from the current player, whatever player this widget was created
         // for.
-        HardCore.Blackboard.Row row = ((HardCore.Blackboard.Query)state["game"]).First().Get<HardCore.Blackboard.Row>("currentPlayer");
-        HardCore.Blackboard.Row row2 = row.Get<HardCore.Blackboard.Row>("police");
+        HardCore.Blackboard.Row currentPlayer = ((HardCore.Blackboard.Query)state["game"]).First().Get<HardCore.Blackboard.Row>("currentPlayer");
+        HardCore.Blackboard.Row police = currentPlayer.Get<HardCore.Blackboard.Row>("police");
         // Without a police row the indicators keep their previous state.
-        if (!object.ReferenceEquals(row2, null)) {
-            int num = (int)row2.Get<HardCore.Blackboard.Number>(this.skillId);
+        if (!object.ReferenceEquals(police, null)) {
+            int baseSkill = (int)police.Get<HardCore.Blackboard.Number>(this.skillId);
             // Reads the raw skill_ value directly, unlike Create, which goes through
             // Precinct.Helpers.GetPlayerSkill.
-            HardCore.Blackboard.Number number = row.Get<HardCore.Blackboard.Number>("skill_" + this.skillId);
-            int num2 = (int)number;
-            if (num2 > num) {
-                this.upgradedSkillIndicator.SetCount(num2);
+            HardCore.Blackboard.Number number = currentPlayer.Get<HardCore.Blackboard.Number>("skill_" + this.skillId);
+            int skill = (int)number;
+            if (skill > baseSkill) {
+                this.upgradedSkillIndicator.SetCount(skill);
                 this.upgradedSkillIndicator.SetActive(true);
                 this.normalSkillIndicator.SetActive(false);
             } else {
-                this.normalSkillIndicator.SetCount(num2);
+                this.normalSkillIndicator.SetCount(skill);
                 this.normalSkillIndicator.SetActive(true);
                 this.upgradedSkillIndicator.SetActive(false);
             }
