@@ -50,7 +50,7 @@ public class ModalPoliceCard : MonoBehaviour
 
         string type = (string)cardInfo.Get<Text>("type");
         string icon = (string)cardInfo.Get<Text>("icon");
-        int iconCount = (int)((Number)cardInfo.Get<Number>("iconcount"));
+        int iconCount = (int)cardInfo.Get<Number>("iconcount");
 
         PoliceCardInfo cardData = UI.Instance.Assets.GetPoliceCardInfo(type);
         Sprite iconSprite = UI.Instance.Assets.GetPoliceCardIconSprite(icon, iconCount);

@@ -38,7 +38,7 @@ public class OfficerAssistanceDialog : AbstractModalDialog
         // drawn police card position.
         if (drawn != null)
         {
-            int index = (int)((Number)drawn.Get<Number>("index"));
+            int index = (int)drawn.Get<Number>("index");
             Vector2 pos = UI.Instance.GameplayScreen.GetCardPosition(index);
             Open(pos);
         }
@@ -52,7 +52,7 @@ public class OfficerAssistanceDialog : AbstractModalDialog
         List<Row> officers = state.state["officers"].Get();
         foreach (var officer in officers)
         {
-            int index = (int)((Number)officer.Get<Number>("index"));
+            int index = (int)officer.Get<Number>("index");
             Text location = officer.Get<Text>("location");
             string locationId = string.Empty;
             if(location != null)
@@ -72,7 +72,7 @@ public class OfficerAssistanceDialog : AbstractModalDialog
         foreach (var officer in officersToSet)
         {
             // queue an allocation command for each officer that has a location
-            int index = (int)((Number)officer.Get<Number>("index"));
+            int index = (int)officer.Get<Number>("index");
             // The "location" column is read here as a Row and above as Text. A command is queued
             // only when the Row read succeeds.
             Row location = officer.Get<Row>("location");
@@ -161,7 +161,7 @@ public class OfficerAssistanceDialog : AbstractModalDialog
 
         foreach (var officer in officers)
         {
-            int index = (int)((Number)officer.Get<Number>("index"));
+            int index = (int)officer.Get<Number>("index");
 
             string targetField = "officerAssistanceDestination_" + index;
             string officerDestination = (string)game.Get<Text>(targetField);

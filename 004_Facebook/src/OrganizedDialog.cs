@@ -76,12 +76,12 @@ public class OrganizedDialog : AbstractModalDialog, IPoliceCardDialog
     public void OnLeftButtonClicked()
     {
         // Sends, for example, "DISCARD_FROM_HAND\4" when the left card's index is 4.
-        OnButtonClick("DISCARD_FROM_HAND\\" + (int)(Number)freshCards[0].Get<Number>("index"));
+        OnButtonClick("DISCARD_FROM_HAND\\" + (int)freshCards[0].Get<Number>("index"));
     }
 
     public void OnRightButtonClicked()
     {
-        OnButtonClick("DISCARD_FROM_HAND\\" + (int)(Number)freshCards[1].Get<Number>("index"));
+        OnButtonClick("DISCARD_FROM_HAND\\" + (int)freshCards[1].Get<Number>("index"));
     }
 
     /// <summary>

@@ -183,7 +183,7 @@ public class PlayerHandWidget : MonoBehaviour
 			var freshCards = (List<Row>)game.Get<Group<Row>>("freshPoliceCards");
 			// Cards listed in the game's freshPoliceCards are taken out of the hand before layout,
 			// so they get no widget here. Matching is by the "index" field, not by row identity.
-			hand.RemoveAll(c => freshCards.FindIndex(fc => (int)(Number)fc.Get<Number>("index") == (int)(Number)c.Get<Number>("index")) >= 0);
+			hand.RemoveAll(c => freshCards.FindIndex(fc => (int)fc.Get<Number>("index") == (int)c.Get<Number>("index")) >= 0);
 		}
 
 		var newCards = new List<Row>();
@@ -196,8 +196,8 @@ public class PlayerHandWidget : MonoBehaviour
 		{
 			if(card)
 			{
-				var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
-				var handCard = hand.Find(r => cardIndex == (int)(Number)r.Get<Number>("index"));
+				var cardIndex = (int)card.CardInfo.Get<Number>("index");
+				var handCard = hand.Find(r => cardIndex == (int)r.Get<Number>("index"));
 				if(handCard != null)
 				{
 					newCards.Add(handCard);
@@ -217,7 +217,7 @@ public class PlayerHandWidget : MonoBehaviour
 		for(var j = 0; j < hand.Count; ++j)
 		{
 			var card = hand[j];
-			var cardIndex = (int)(Number)card.Get<Number>("index");
+			var cardIndex = (int)card.Get<Number>("index");
 
 			PlayerPoliceCard policeCard = null;
 
@@ -226,7 +226,7 @@ public class PlayerHandWidget : MonoBehaviour
 			if(newCards.Contains(card))
 			{
 				policeCard = cards.Find(c => {
-					var index = (int)(Number)c.CardInfo.Get<Number>("index");
+					var index = (int)c.CardInfo.Get<Number>("index");
 					return index == cardIndex;
 				});
 				// The hand index is reset on every update because AddCard, ReturnCard and the
@@ -236,7 +236,7 @@ public class PlayerHandWidget : MonoBehaviour
 			}
 			else
 			{
-				var go = Instantiate(policeCardPrefab) as GameObject;
+				var go = Instantiate(policeCardPrefab);
 				var rt = go.GetComponent<RectTransform>();
 				rt.SetParent(layoutTransform, false);
 				policeCard = go.GetComponent<PlayerPoliceCard>();
@@ -379,7 +379,7 @@ public class PlayerHandWidget : MonoBehaviour
 
 		foreach(var card in cards)
 		{
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 			var playCardRequest = "PLAY_POLICE_CARD\\" + cardIndex;
 			var shouldHighlight = screen.PleaseMayI(playCardRequest);
 			
@@ -393,7 +393,7 @@ public class PlayerHandWidget : MonoBehaviour
 
 		foreach(var card in cards)
 		{
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 			var commitRequest = "COMMIT_FAST_RESPONSE\\" + cardIndex;
 			var uncommitRequest = "UNCOMMIT_FAST_RESPONSE\\" + cardIndex;
 			var playCardRequest = "PLAY_POLICE_CARD\\" + cardIndex;
@@ -417,11 +417,11 @@ public class PlayerHandWidget : MonoBehaviour
 		foreach(var card in cards)
 		{
 			var skipCard = false;
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 
 			foreach(var c in committedCards)
 			{
-				var committedIndex = (int)(Number)c.Get<Number>("index");
+				var committedIndex = (int)c.Get<Number>("index");
 
 				if(cardIndex == committedIndex)
 				{
@@ -431,7 +431,7 @@ public class PlayerHandWidget : MonoBehaviour
 
 			foreach(var c in committedTrafficCards)
 			{
-				var committedIndex = (int)(Number)c.Get<Number>("index");
+				var committedIndex = (int)c.Get<Number>("index");
 
 				if(cardIndex == committedIndex)
 				{
@@ -448,7 +448,7 @@ public class PlayerHandWidget : MonoBehaviour
 				// Assistance requests name the card by player ID and hand position, not by the
 				// card's index.
 				var raRequest = "REQUEST_ASSISTANCE_CARD\\" + (string)cachedPlayerInfo.Get<Text>("playerID") + "\\" + card.HandIndex;
-				var crRequest = "COMMIT_REDIRECT_TRAFFIC\\" + (int)(Number)card.CardInfo.Get<Number>("index");
+				var crRequest = "COMMIT_REDIRECT_TRAFFIC\\" + (int)card.CardInfo.Get<Number>("index");
 				
 				if(screen.PleaseMayI(raRequest) || screen.PleaseMayI(crRequest)) 
 				{
@@ -473,11 +473,11 @@ public class PlayerHandWidget : MonoBehaviour
 		foreach(var card in cards)
 		{
 			var skipCard = false;
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 
 			foreach(var c in committedCards)
 			{
-				var committedIndex = (int)(Number)c.Get<Number>("index");
+				var committedIndex = (int)c.Get<Number>("index");
 
 				if(cardIndex == committedIndex)
 				{
@@ -518,7 +518,7 @@ public class PlayerHandWidget : MonoBehaviour
 		foreach(var card in cards)
 		{
 			var type = (string)card.CardInfo.Get<Text>("type");
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 
 			// Only air support cards can light up. The card already chosen in the air support
 			// dialog stays unlit, while the other air support cards light up if any one of the air
@@ -567,7 +567,7 @@ public class PlayerHandWidget : MonoBehaviour
 
 		foreach(var card in cards)
 		{
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 			var playCardRequest = "HANDLE_CAR_THEFT\\" + cardIndex;
 			var shouldHighlight = screen.PleaseMayI(playCardRequest);
 
@@ -586,7 +586,7 @@ public class PlayerHandWidget : MonoBehaviour
 	{
 		foreach(var card in cards)
 		{
-			var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+			var cardIndex = (int)card.CardInfo.Get<Number>("index");
 			var discardRequest = "DISCARD_FROM_HAND\\" + cardIndex;
 			var screen = UI.Instance.GameplayScreen;
 			var shouldHighlight = screen.PleaseMayI(discardRequest);
@@ -616,7 +616,7 @@ public class PlayerHandWidget : MonoBehaviour
 		{
 			if(card != null && card.CardInfo != null)
 			{
-				var index = (int)(Number)card.CardInfo.Get<Number>("index");
+				var index = (int)card.CardInfo.Get<Number>("index");
 				if(index == cardIndex)
 				{
 					var cardTransform = card.RectTransform;
@@ -636,7 +636,7 @@ public class PlayerHandWidget : MonoBehaviour
 		{
 			foreach(var card in cards)
 			{
-				var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+				var cardIndex = (int)card.CardInfo.Get<Number>("index");
 
 				if(index == cardIndex)
 				{
@@ -654,7 +654,7 @@ public class PlayerHandWidget : MonoBehaviour
 		{
 			if(card)
 			{
-				var cardIndex = (int)(Number)card.CardInfo.Get<Number>("index");
+				var cardIndex = (int)card.CardInfo.Get<Number>("index");
 
 				if(cardIndex == index)
 				{
@@ -811,7 +811,7 @@ public class PlayerHandWidget : MonoBehaviour
 	{
 		var phase = (string)state.CurrentState.state["game"].First().Get<Text>("phase");
 		var shouldHighlight = false;
-		var index = (int)(Number)card.Get<Number>("index");
+		var index = (int)card.Get<Number>("index");
 		string[] requestsToCheck = null;
 
 		switch(phase)

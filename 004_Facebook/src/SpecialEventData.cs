@@ -207,7 +207,7 @@ public class SpecialEventData
 
         if (Model != null)
         {
-            resultModel = GameObject.Instantiate(Model) as GameObject;
+            resultModel = GameObject.Instantiate(Model);
             resultModel.name = Title;
             // Passing false keeps the prefab's local position, rotation and scale relative to
             // parent.
