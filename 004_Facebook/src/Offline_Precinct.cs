@@ -74,7 +74,6 @@ public class Offline_Precinct : MonoBehaviour
 		string gameData = Resources.Load<TextAsset>(@"GAMEDATA/GAMEDATA").text;
 		var init = new Precinct_Init();
 		var doIt = new Precinct_DoIt();
-		var render = this.render;
 		var eventProcessor = new Precinct_EventProcessor();
 		var mayI = new Precinct_MayI();
 		game = new UnityOfflineClient(gameData, init, doIt, render, eventProcessor, mayI);

@@ -159,8 +159,7 @@ public class ParseInterface : MonoBehaviour
             }
             else
             {
-                object results = t.Result[0];
-                var licensePlate = results as string;
+                var licensePlate = t.Result[0] as string;
                 Debug.Log("License Plate" + licensePlate.ToUpper());
                 success(licensePlate.ToUpper());
             }

@@ -768,9 +768,7 @@ public class PlayerHandWidget : MonoBehaviour
 		// values; subtracting the radius keeps the top of the arc at the layout origin.
 		var b = radius * Mathf.Sin((angle + 90.0f) * Mathf.Deg2Rad) - radius;
 
-		var v = new Vector2(a, b);
-
-		return v;
+		return new Vector2(a, b);
 	}
 
 	void ResizeTransform ()

@@ -35,8 +35,7 @@ public class PlayerSkillWidget : AbstractSkillWidget {
             int baseSkill = (int)police.Get<HardCore.Blackboard.Number>(this.skillId);
             // Reads the raw skill_ value directly, unlike Create, which goes through
             // Precinct.Helpers.GetPlayerSkill.
-            HardCore.Blackboard.Number number = currentPlayer.Get<HardCore.Blackboard.Number>("skill_" + this.skillId);
-            int skill = (int)number;
+            int skill = (int)currentPlayer.Get<HardCore.Blackboard.Number>("skill_" + this.skillId);
             if (skill > baseSkill) {
                 this.upgradedSkillIndicator.SetCount(skill);
                 this.upgradedSkillIndicator.SetActive(true);
