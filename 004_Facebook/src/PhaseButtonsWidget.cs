@@ -34,7 +34,7 @@ public class PhaseButtonsWidget : MonoBehaviour {
 		switch (phase) {
 			case "move":
 				// A MyTeam of -1 also enables the button, whichever team is current.
-				enableEndTurn = currentPlayerTeam == gs.MyTeam || gs.MyTeam == -1;
+				enableEndTurn = currentPlayerTeam == gs.MyTeam || gs.MyTeam == (int)Precinct.Team.None;
 				enableChangeCar = gs.PleaseMayI("CHANGECAR");
 				// Either transfer permission is enough to show the transfer button.
 				enableUpgradeKinney = gs.PleaseMayI("TRANSFER\\DONUT+POLICE") || gs.PleaseMayI("TRANSFER\\4POLICE");
