@@ -129,8 +129,8 @@ namespace Precinct
 
 					// Numbers are converted to float and then truncated to int. A stored speed of
 					// 2.0 becomes 2.
-					int speed = (int)(float)(float)currentPlayer.Get<Number>( "speed" );
-					int committedDonuts = (int)(float)(float)game.Get<Number>( "committedDonuts" );
+					int speed = (int)(float)currentPlayer.Get<Number>( "speed" );
+					int committedDonuts = (int)(float)game.Get<Number>( "committedDonuts" );
 					int upgradeSpeeds = 0;
 
 					var upgrade1 = currentPlayer.Get<Row>( "upgrade1" );
@@ -184,7 +184,7 @@ namespace Precinct
 
 					var supportVrToStreet = tokens[1];
 					var supportVrCurStreet = (string)game.Get<Row>( "supportVehicle" ).Get<Text>( "name" );
-					int supportVrSpeed = (int)(float)(float)game.Get<Number>( "supportVehicleMovesLeft" );
+					int supportVrSpeed = (int)(float)game.Get<Number>( "supportVehicleMovesLeft" );
 					// The support vehicle's reach is its remaining moves.
 					var supportVrPossibleStreets = Helpers.PossibleMoveDestinations( state, supportVrCurStreet, supportVrSpeed );
 					if ( !supportVrPossibleStreets.Contains( supportVrToStreet ) )
@@ -220,8 +220,8 @@ namespace Precinct
 						return false;
 					}
 
-					var donuts = (int)(float)(float)currentPlayer.Get<Number>( "donuts" );
-					var committedDonuts2 = (int)(float)(float)game.Get<Number>( "committedDonuts" );
+					var donuts = (int)(float)currentPlayer.Get<Number>( "donuts" );
+					var committedDonuts2 = (int)(float)game.Get<Number>( "committedDonuts" );
 
 					// A donut can be committed only while the player holds more donuts than are
 					// already committed. For example, 3 held and 2 committed allows one more.
@@ -238,7 +238,7 @@ namespace Precinct
 						return false;
 					}
 
-					var committedDonuts3 = (int)(float)(float)game.Get<Number>( "committedDonuts" );
+					var committedDonuts3 = (int)(float)game.Get<Number>( "committedDonuts" );
 
 					// Uncommitting needs at least one committed donut.
 					if ( committedDonuts3 > 0 )
@@ -316,7 +316,7 @@ namespace Precinct
 						{
 							continue;
 						}
-						var hoodID = (int)(float)(float)hood;
+						var hoodID = (int)(float)hood;
 
 						// Only the hood named by tokens[1] is considered among the street's
 						// entries.
@@ -330,7 +330,7 @@ namespace Precinct
 						var murdererArrestable = (bool)gameee.Get<Bool>( "murdererArrestable" );
 						if ( murdererArrestable )
 						{
-							var mhood = (int)(float)(float)game.Get<Number>( "murdererHood" );
+							var mhood = (int)(float)game.Get<Number>( "murdererHood" );
 							if ( mhood == hoodID )
 							{
 								return true;
@@ -386,7 +386,7 @@ namespace Precinct
 						{
 							continue;
 						}
-						var hoodID = (int)(float)(float)hood;
+						var hoodID = (int)(float)hood;
 
 						if ( hoodID != locationID )
 						{
@@ -401,7 +401,7 @@ namespace Precinct
 						var murdererArrestable = (bool)gameee.Get<Bool>( "murdererArrestable" );
 						if ( murdererArrestable )
 						{
-							var mhood = (int)(float)(float)game.Get<Number>( "murdererHood" );
+							var mhood = (int)(float)game.Get<Number>( "murdererHood" );
 							if ( mhood == hoodID )
 							{
 								return true;
@@ -1689,7 +1689,7 @@ namespace Precinct
 						else
 						{
 							// regular hood punk officer match
-							var targetPunks = (int)(float)(float)game.Get<Number>( "targetPunks" );
+							var targetPunks = (int)(float)game.Get<Number>( "targetPunks" );
 							// The hood location is looked up by name built from the target number.
 							// For example, targetPunks 4 looks up "4 Hood".
 							location = state.staticData.data["locations"].Where( "name", targetPunks + " Hood" ).First();
@@ -1787,7 +1787,7 @@ namespace Precinct
 						{
 							// The index must match a card in the current player's own starting
 							// hand. An index with no match falls through to refusal.
-							if ( (int)(float)(float)toFastCardR.Get<Number>( "index" ) == toFastCard )
+							if ( (int)(float)toFastCardR.Get<Number>( "index" ) == toFastCard )
 							{
 								//index of card is right
 								if ( toFastCardR.Get<Text>( "type" ) != "fastresponse" )
@@ -2173,7 +2173,7 @@ namespace Precinct
 						{
 							// The card is found by index in the current player's starting hand. A
 							// card of another type is refused.
-							if ( (int)(float)(float)toFastCardR.Get<Number>( "index" ) == toFastCard2 )
+							if ( (int)(float)toFastCardR.Get<Number>( "index" ) == toFastCard2 )
 							{
 								//index of card is right
 								if ( toFastCardR.Get<Text>( "type" ) != "traffic" )
@@ -2375,7 +2375,7 @@ namespace Precinct
 					var officers = state.state["officers"].Get();
 					foreach ( var officer in officers )
 					{
-						var officerIndex = (int)(float)(float)officer.Get<Number>( "index" );
+						var officerIndex = (int)(float)officer.Get<Number>( "index" );
 						// Completion is allowed as soon as any officer has a destination key
 						// "officerAssistanceDestination_" + index set, for example
 						// "officerAssistanceDestination_2".
@@ -2492,7 +2492,7 @@ namespace Precinct
 						{
 							// The card's type decides which play rule applies. Types without a
 							// rule here are refused.
-							if ( (int)(float)(float)currentCard.Get<Number>( "index" ) == pcardIndex )
+							if ( (int)(float)currentCard.Get<Number>( "index" ) == pcardIndex )
 							{
 								//found the card
 								//check all play conditions
@@ -2876,7 +2876,7 @@ namespace Precinct
 					}
 
 					// The support vehicle's requested blocks cannot exceed its remaining moves.
-					int supportEscorterStartRange = (int)(float)(float)game.Get<Number>( "supportVehicleMovesLeft" );
+					int supportEscorterStartRange = (int)(float)game.Get<Number>( "supportVehicleMovesLeft" );
 					if ( supportEscorterStart > supportEscorterStartRange )
 					{
 						return false;
@@ -2972,7 +2972,7 @@ namespace Precinct
 						return false;
 					}
 
-					int supportEscorterStartRangeL = (int)(float)(float)game.Get<Number>( "supportVehicleMovesLeft" );
+					int supportEscorterStartRangeL = (int)(float)game.Get<Number>( "supportVehicleMovesLeft" );
 					if ( supportEscorterStartL > supportEscorterStartRangeL )
 					{
 						return false;
