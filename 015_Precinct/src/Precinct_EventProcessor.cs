@@ -1249,7 +1249,7 @@ namespace Precinct {
 							gameRow["supportVehicleMoved"] = false;
 							gameRow["supportVehicleMovesLeft"] = 3;
 							gameRow["playerMoved"] = false;
-							if ((Text)(player.Get<Text>("car"))
+							if (player.Get<Text>("car")
 									== "marked") {
 								player["speed"] = 3;
 							}
@@ -1318,8 +1318,8 @@ namespace Precinct {
 							Row policeCard = staticData.data["policeCards"]
 											.Where("index", cardIndex).First();
 							if (policeCard != null) {
-								Group<Row> hand = (Group<Row>)(state["game"].First()
-									.Get<Row>("currentPlayer").Get<Group<Row>>("hand"));
+								Group<Row> hand = state["game"].First()
+									.Get<Row>("currentPlayer").Get<Group<Row>>("hand");
 								hand.Remove(policeCard);
 								state["game"].First().
 									Get<Row>("currentPlayer")["hand"] = hand;

@@ -2928,7 +2928,7 @@ namespace Precinct
 
 					// Escorting only starts when the player already stands on the van's street.
 					// tokens[1] is then the destination within the requested range.
-					if ( game.Get<Row>( "specialEscortVanLocation" ) != (Row)currentPlayer.Get<Row>( "street" ) )
+					if ( game.Get<Row>( "specialEscortVanLocation" ) != currentPlayer.Get<Row>( "street" ) )
 					{
 						return false;
 					}

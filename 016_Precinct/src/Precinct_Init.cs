@@ -81,7 +81,7 @@ namespace Precinct
       }
 
       int activePunks = 0;
-      int hand = (int)(Number)setup.Get<Number>("cards");
+      int hand = (int)setup.Get<Number>("cards");
 
       // Both locations and intersections share this name lookup, so a name appearing in both
       // tables throws on Add.
@@ -212,7 +212,7 @@ namespace Precinct
           redo = false;
 
           // Other event types go back to the discard pile and a new card is drawn.
-          if((Text)eventCard.Get<Text>("type") != "emergency" && (Text)eventCard.Get<Text>("type") != "traffic") {
+          if(eventCard.Get<Text>("type") != "emergency" && eventCard.Get<Text>("type") != "traffic") {
             redo = true;
             ServerDeck.Discard("eventDeck", eventCard, state.state);
           }
@@ -262,7 +262,7 @@ namespace Precinct
         lookupCityBlock[districtName]["emergency"] = e;
         // The second emergency of a colour is marked urgent.
         e["urgent"] = (colorToEvents[n] >= 2);
-        int punks_on_emergency = (int)(Number)eventCard.Get<Number>("punks");
+        int punks_on_emergency = (int)eventCard.Get<Number>("punks");
         if(punks_on_emergency > 0) {
           // Punks from an emergency go to a random hood from 1 to 6, not to the emergency's own
           // location.
@@ -275,7 +275,7 @@ namespace Precinct
         }
 
         // draw circumstance card for "unknown circumstance" emergencies
-        if((Bool)eventCard.Get<Bool>("unknownCircumstances")) {
+        if(eventCard.Get<Bool>("unknownCircumstances")) {
           Row circumstanceCard = ServerDeck.Draw("circumstanceDeck", state.state);
           e["circumstance"] = circumstanceCard;
           e["circumstanceHidden"] = true;
@@ -303,7 +303,7 @@ namespace Precinct
             hoodPunksCount = 0;
           }
           else{
-            hoodPunksCount = (int)(Number)lookupCityBlock[hoodname].Get<Number>("punks");
+            hoodPunksCount = (int)lookupCityBlock[hoodname].Get<Number>("punks");
           }
 
           // A hood holds at most three punks; a full hood is skipped and another is rolled.
