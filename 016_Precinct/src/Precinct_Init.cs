@@ -181,8 +181,8 @@ namespace Precinct
 
         // A separate group keeps the starting hand apart from "hand", which changes during play.
         Group<Row> startingHand = new Group<Row>();
-        foreach(Row ppp in _startingHand) {
-          startingHand.Add((Value)ppp);
+        foreach(Row card in _startingHand) {
+          startingHand.Add((Value)card);
         };
 
         player["startingHand"] = startingHand;
@@ -206,7 +206,7 @@ namespace Precinct
         bool redo = false;
         Row eventCard = null;
         Row emergencyRow = null;
-        string n = "";
+        string color = "";
         do {
           eventCard = ServerDeck.Draw("eventDeck", state.state);
           redo = false;
@@ -217,9 +217,9 @@ namespace Precinct
             ServerDeck.Discard("eventDeck", eventCard, state.state);
           }
           else {
-            n = eventCard.Get<Text>("color");
+            color = eventCard.Get<Text>("color");
             int num;
-            if(colorToEvents.TryGetValue(n, out num)) {
+            if(colorToEvents.TryGetValue(color, out num)) {
               // A colour may appear at most twice, and only one colour may reach two: once any
               // colour has two, every other colour stops at one.
               if(num >= 2) {
@@ -232,17 +232,17 @@ namespace Precinct
           }
 
           if(!redo) {
-            List<Row> __locations = (List<Row>)eventCard.Get<Group<Row>>("location");
-            emergencyRow = __locations[rng.Next(__locations.Count)];
+            List<Row> cardLocations = (List<Row>)eventCard.Get<Group<Row>>("location");
+            emergencyRow = cardLocations[rng.Next(cardLocations.Count)];
             if(districts.Contains(emergencyRow)) {
               // With a single location that is already taken, the whole card is redrawn; with
               // more, locations are rerolled until a free one comes up.
-              if(__locations.Count == 1) {
+              if(cardLocations.Count == 1) {
                 redo = true;
               }
               else {
                 while(districts.Contains(emergencyRow)) {
-                  emergencyRow = __locations[rng.Next(__locations.Count)];
+                  emergencyRow = cardLocations[rng.Next(cardLocations.Count)];
                 }
               }
             }
@@ -251,17 +251,17 @@ namespace Precinct
 
         districts.Add(emergencyRow);
 
-        if(!colorToEvents.ContainsKey(n)) {
-          colorToEvents[n] = 0;
+        if(!colorToEvents.ContainsKey(color)) {
+          colorToEvents[color] = 0;
         }
-        colorToEvents[n]++;
+        colorToEvents[color]++;
         Row e = state.state["currentEmergencies"].New();
         string districtName = emergencyRow.Get<Text>("name");
         e["card"] = eventCard;
         e["location"] = emergencyRow;
         lookupCityBlock[districtName]["emergency"] = e;
         // The second emergency of a colour is marked urgent.
-        e["urgent"] = (colorToEvents[n] >= 2);
+        e["urgent"] = (colorToEvents[color] >= 2);
         int punks_on_emergency = (int)eventCard.Get<Number>("punks");
         if(punks_on_emergency > 0) {
           // Punks from an emergency go to a random hood from 1 to 6, not to the emergency's own
