@@ -948,9 +948,9 @@ namespace Precinct
 					}
 
 					//can only reroll a hood where a new punk was placed this turn
-					var prpls = (System.Collections.Generic.List<Number>)state.state["game"].First().Get<Group<Number>>( "recentPunkPlacement" );
+					var recentPunkPlacements = (System.Collections.Generic.List<Number>)state.state["game"].First().Get<Group<Number>>( "recentPunkPlacement" );
 					// Only a hood listed in this turn's recent punk placements can be rerolled.
-					if ( prpls.Contains( (Number)reroll ) )
+					if ( recentPunkPlacements.Contains( (Number)reroll ) )
 					{
 						return true;
 					}
@@ -1051,8 +1051,8 @@ namespace Precinct
 					var discardCard = state.staticData.data["policeCards"].Where( "index", toDiscard ).First();
 
 					// make sure the player has the card being discarded
-					var currenPlayerDiscard = (System.Collections.Generic.List<Row>)state.state["game"].First().Get<Row>( "discardPlayer" ).Get<Group<Row>>( "hand" );
-					if ( currenPlayerDiscard.Contains( discardCard ) )
+					var discardPlayerHand = (System.Collections.Generic.List<Row>)state.state["game"].First().Get<Row>( "discardPlayer" ).Get<Group<Row>>( "hand" );
+					if ( discardPlayerHand.Contains( discardCard ) )
 					{
 						return true;
 					}
@@ -1596,9 +1596,9 @@ namespace Precinct
 						return false;
 					}
 					//validate exists in a hand
-					var playersHand = state.state["players"].Get();
+					var bustAirPlayers = state.state["players"].Get();
 					var bustfoundair = false;
-					foreach ( var onePlayer in playersHand )
+					foreach ( var onePlayer in bustAirPlayers )
 					{
 						// Any player's starting hand may supply the air support card.
 						var playerhand = ( System.Collections.Generic.List<Row> )onePlayer.Get<Group<Row>>( "startingHand" );
@@ -3092,9 +3092,9 @@ namespace Precinct
 		private bool _Card_Perspective( GameState state )
 		{
 			//cant be played if murderer is arrestable
-			var gamER = state.state["game"].First();
+			var game = state.state["game"].First();
 			// Perspective cannot be played while the murderer is arrestable.
-			if ( (bool)gamER.Get<Bool>( "murdererArrestable" ) )
+			if ( (bool)game.Get<Bool>( "murdererArrestable" ) )
 			{
 				return false;
 			}
