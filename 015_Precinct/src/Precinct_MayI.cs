@@ -2231,17 +2231,16 @@ namespace Precinct
 					//test that the target is a valid choice based on ramaining picks
 					bool withinOneBlock = false;
 					bool withinTwoBlocks = false;
-					// twoBlockOptions holds the streets within 1 block, and oneBlockOptions below
-					// holds those within 2 blocks. withinOneBlock and withinTwoBlocks follow the
-					// range actually passed.
-					var twoBlockOptions = Helpers.PossibleMoveDestinations( state, (string)currentPlayer.Get<Row>( "street" ).Get<Text>( "name" ), 1 );
-					if ( twoBlockOptions.Contains( (string)resAssierTarget.Get<Row>( "street" ).Get<Text>( "name" ) ) )
+					// oneBlockOptions holds the streets within 1 block, and twoBlockOptions below
+					// holds those within 2 blocks.
+					var oneBlockOptions = Helpers.PossibleMoveDestinations( state, (string)currentPlayer.Get<Row>( "street" ).Get<Text>( "name" ), 1 );
+					if ( oneBlockOptions.Contains( (string)resAssierTarget.Get<Row>( "street" ).Get<Text>( "name" ) ) )
 					{
 						withinOneBlock = true;
 					}
 
-					var oneBlockOptions = Helpers.PossibleMoveDestinations( state, (string)currentPlayer.Get<Row>( "street" ).Get<Text>( "name" ), 2 );
-					if ( oneBlockOptions.Contains( (string)resAssierTarget.Get<Row>( "street" ).Get<Text>( "name" ) ) )
+					var twoBlockOptions = Helpers.PossibleMoveDestinations( state, (string)currentPlayer.Get<Row>( "street" ).Get<Text>( "name" ), 2 );
+					if ( twoBlockOptions.Contains( (string)resAssierTarget.Get<Row>( "street" ).Get<Text>( "name" ) ) )
 					{
 						withinTwoBlocks = true;
 					}
@@ -2280,7 +2279,7 @@ namespace Precinct
 					}
 
 					//if there is already one person, only allow them if they are 1 block away
-					if ( twoBlockOptions.Contains( (string)resAssierAlreadyChoice[0].Get<Row>( "street" ).Get<Text>( "name" ) ) )
+					if ( oneBlockOptions.Contains( (string)resAssierAlreadyChoice[0].Get<Row>( "street" ).Get<Text>( "name" ) ) )
 					{
 						if ( withinOneBlock )
 						{
