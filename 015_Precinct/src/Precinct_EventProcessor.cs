@@ -1081,9 +1081,9 @@ namespace Precinct {
 										(int)(float)(gameLocationRow.Get<Number>("punks")) - 1;
 								gameLocationRow["punks"] = punksFromHood;
 
-								int activePunksAtStart =
+								int remainingActivePunks =
 										(int)(float)(gameRow.Get<Number>("activePunks")) - 1;
-								gameRow["activePunks"] = activePunksAtStart;
+								gameRow["activePunks"] = remainingActivePunks;
 							}
 						}
 						else
@@ -1105,9 +1105,9 @@ namespace Precinct {
 									(gameRow.Get<Number>(specialField)) - 1;
 								gameRow[specialField] = specialRemaining;
 
-								int activePunksAtStart = (int)(float)
+								int remainingActivePunks = (int)(float)
 									(gameRow.Get<Number>("activePunks")) - 1;
-								gameRow["activePunks"] = activePunksAtStart;
+								gameRow["activePunks"] = remainingActivePunks;
 							}
 						}
 					}
