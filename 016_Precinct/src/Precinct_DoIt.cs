@@ -2971,9 +2971,9 @@ namespace Precinct
             }
         }
 
-        private void _AllocateOfficer(GameState state, int officerIndex, string locoName)
+        private void _AllocateOfficer(GameState state, int officerIndex, string locationName)
         {
-            _AddForProcessing(state, "ALLOCATE_OFFICER\\" + officerIndex + "\\" + locoName);
+            _AddForProcessing(state, "ALLOCATE_OFFICER\\" + officerIndex + "\\" + locationName);
             _AddForProcessing(state, "ACTION_COMPLETE");
         }
 
@@ -3836,14 +3836,14 @@ namespace Precinct
             List<Text> events = (List<Text>)log.Get<Group<Text>>("events");
             if (events == null) { events = new List<Text>(); }
 
-            bool do_export = false;
+            bool waitingForInput = false;
             foreach (Text e in events)
             {
                 if ((Value)e == "<USERINPUT>")
                 {
-                    do_export = true;
+                    waitingForInput = true;
                 }
-                if (!do_export || ((string)e).StartsWith("CHAT\\")) // Chat is allowed to appear no matter what
+                if (!waitingForInput || ((string)e).StartsWith("CHAT\\")) // Chat is allowed to appear no matter what
                 {
                     exportList.Add((string)e);
                 }
