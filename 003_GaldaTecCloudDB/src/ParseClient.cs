@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GaldaTec.Core;
 using Debug = HardCore.Debug;
 
@@ -57,23 +58,25 @@ namespace GaldaTec.CloudDB
                 {
                     if (t.IsFaulted || t.IsCanceled) 
                     {
-                        var usernameTaken = false;
-                        // Casting each inner exception to ParseException throws if any is of
-                        // another type.
-                        foreach (Parse.ParseException e in t.Exception.InnerExceptions) 
+                        var reason = CreateFailureReason.Unknown;
+                        // A cancelled task holds no exception, and exceptions of other types carry
+                        // no Parse code.
+                        foreach (var e in t.IsFaulted ? t.Exception.InnerExceptions.OfType<Parse.ParseException>() : Enumerable.Empty<Parse.ParseException>()) 
                         {
                             Debug.Log(Channel.Login, string.Format("{0}.CreateAccount Error: Code {1}, Exception '{2}'!", 
                                 GetType().Name, e.Code, e.Message));
                             if (e.Code == Parse.ParseException.ErrorCode.UsernameTaken) 
                             {
-                                usernameTaken = true;
+                                reason = CreateFailureReason.AccountExists;
+                            }
+                            else if (e.Code == Parse.ParseException.ErrorCode.InvalidEmailAddress) 
+                            {
+                                reason = CreateFailureReason.BadEmail;
                             }
                         }
-                        // A taken username is reported as AccountExists, and any other failure as
-                        // BadEmail.
-                        failure (usernameTaken 
-                            ? CreateFailureReason.AccountExists 
-                            : CreateFailureReason.BadEmail);
+                        // A taken username is reported as AccountExists, a malformed e-mail as
+                        // BadEmail, and any other failure as Unknown.
+                        failure (reason);
                     } 
                     else 
                     {
@@ -90,7 +93,7 @@ namespace GaldaTec.CloudDB
                     if (t.IsFaulted || t.IsCanceled) 
                     {
                         var invalidLogin = false;
-                        foreach (Parse.ParseException e in t.Exception.InnerExceptions) 
+                        foreach (var e in t.IsFaulted ? t.Exception.InnerExceptions.OfType<Parse.ParseException>() : Enumerable.Empty<Parse.ParseException>()) 
                         {
                             Debug.Log(Channel.Login, "ERROR: " + e.Code);
                             // ObjectNotFound is the only code treated as a missing profile.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Parse;
 
 /// <summary>
@@ -31,7 +32,7 @@ public class ParseInterface : MonoBehaviour
         {
             if (t.IsFaulted || t.IsCanceled) 
             {
-                foreach (ParseException e in t.Exception.InnerExceptions)
+                foreach (var e in t.IsFaulted ? t.Exception.InnerExceptions.OfType<ParseException>() : Enumerable.Empty<ParseException>())
                 {
                     Debug.Log("ERROR: " + e.Code);
                 }
@@ -104,11 +105,12 @@ public class ParseInterface : MonoBehaviour
             if (t.IsFaulted || t.IsCanceled) 
             {
                 // An invalid e-mail goes to the bad-email callback; every other error counts as an
-                // existing account. One callback fires per inner exception.
-                foreach (ParseException e in t.Exception.InnerExceptions)
+                // existing account. One callback fires per inner exception, of any type.
+                foreach (Exception e in t.Exception.InnerExceptions)
                 {
-                    Debug.Log("ERROR: " + e.Code);
-                    if (e.Code == ParseException.ErrorCode.InvalidEmailAddress)
+                    var code = (e as ParseException)?.Code;
+                    Debug.Log("ERROR: " + code);
+                    if (code == ParseException.ErrorCode.InvalidEmailAddress)
                     {
                         cb_createFailureBadEmail();
                     }
@@ -181,7 +183,7 @@ public class ParseInterface : MonoBehaviour
             if (t.IsCanceled || t.IsFaulted) 
             {
                 ParseException e = t.Exception.InnerExceptions[0] as ParseException;
-                if (e.ToString().Contains("badCode"))
+                if (e != null && e.ToString().Contains("badCode"))
                 {
                     failure();
                 }

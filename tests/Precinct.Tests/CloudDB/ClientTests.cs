@@ -61,7 +61,7 @@ namespace Precinct.Tests.CloudDB {
 			return Wait<string>(done => client.CreateAccount(email, email.Split('@')[0], "pw-" + email, () => done("ok"), r => done(r.ToString())));
 		}
 
-		string SignIn(string email) {
+		protected string SignIn(string email) {
 			return Wait<string>(done => client.SignIn(email, "pw-" + email, () => done("ok"), r => done(r.ToString())));
 		}
 
@@ -168,6 +168,14 @@ namespace Precinct.Tests.CloudDB {
 			client.SignOut();
 			Assert.Equal("AccountExists", SignUp("ann@example.com"));
 			Assert.Equal("BadEmail", SignUp("not-an-email"));
+		}
+
+		[Fact]
+		public void AFailureThatIsNoParseErrorStillAnswers() {
+			// The back end doesn't serve the name localhost, and its "not found" page is no JSON.
+			Environment.SetEnvironmentVariable("PARSE_SERVER_URL", Environment.GetEnvironmentVariable("PARSE_SERVER_URL").Replace("127.0.0.1", "localhost"));
+			Assert.Equal("Unknown", SignUp("ann@example.com"));
+			Assert.Equal("Unknown", SignIn("ann@example.com"));
 		}
 	}
 

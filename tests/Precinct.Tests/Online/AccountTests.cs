@@ -119,6 +119,10 @@ namespace Precinct.Tests.Online {
 			Assert.Equal("Popup_CouldNotCreateBadEmail", Part("popup"));
 			Do("FlowMan.Button_CancelSignIn", "type emailInput ann@example.com", "FlowMan.Button_CreateNewAccount", "type passwordField secret", "click createButton");
 			Assert.Equal("Popup_CouldNotCreateInUse", Part("popup"));
+			// An answer that is no Parse error (the back end doesn't serve the name localhost) counts as taken too.
+			Environment.SetEnvironmentVariable("PARSE_SERVER_URL", Environment.GetEnvironmentVariable("PARSE_SERVER_URL").Replace("127.0.0.1", "localhost"));
+			Do("FlowMan.Button_CancelSignIn", "type emailInput cy@example.com", "FlowMan.Button_CreateNewAccount", "type passwordField secret", "click createButton");
+			Assert.Equal("Popup_CouldNotCreateInUse", Part("popup"));
 		}
 
 		[Fact]
