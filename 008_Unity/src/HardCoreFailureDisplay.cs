@@ -37,6 +37,13 @@ public class HardCoreFailureDisplay : MonoBehaviour
     Application.logMessageReceived += LogCallback;
   }
 
+  void OnDestroy()
+  {
+    Debug.RemoveWarningStream(WarningHandler);
+    Debug.RemoveErrorStream(ErrorHandler);
+    Application.logMessageReceived -= LogCallback;
+  }
+
   void Start()
   {
     white = new Texture2D(1, 1);

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngineHost;
 using Xunit;
@@ -30,6 +32,21 @@ namespace Precinct.Tests.Unity {
 			Assert.StartsWith("Log ", logged[0]);
 			Assert.StartsWith("Error ", logged[1]);
 			Assert.EndsWith("broken", logged[1]);
+		}
+
+		[Fact]
+		public void FailureDisplayShowsAWarningAndOnceDestroyedTakesNoMore() {
+			var display = new GameObject("Failures").AddComponent<HardCoreFailureDisplay>();
+			global::HardCore.Debug.Warning("first");
+			Engine.Frame();
+			Assert.Contains(Engine.Drawn, item => item.Text.StartsWith("Warning: ") && item.Text.EndsWith("first"));
+
+			Object.Destroy(display.gameObject);
+			Engine.Frame();
+			var failures = (IList)typeof(HardCoreFailureDisplay).GetField("failures", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(display);
+			int kept = failures.Count;
+			global::HardCore.Debug.Warning("second");
+			Assert.Equal(kept, failures.Count);
 		}
 
 		[Fact]
