@@ -120,12 +120,16 @@ public class GutFeelingShuffle : MonoBehaviour
 
         var newCards = new List<string>(allCards.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries));
         // indices is built from the two peek cards followed by the current list without its first
-        // and last entries, so it has the same count when that list has at least two entries.
+        // and last entries, so it has the same count when that list has at least two entries; a
+        // peek at a one-card deck has -1 for the second card and only the first is added.
         var indices = new List<string>(newCards.Count);
         var oldIndices = new List<string>(oldCards.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries));
 
         indices.Add(index1.ToString());
-        indices.Add(index2.ToString());
+        if (index2 != -1)
+        {
+            indices.Add(index2.ToString());
+        }
 
         for (int i = 1; i < newCards.Count - 1; i++)
         {

@@ -2401,10 +2401,12 @@ namespace Precinct
             string context = (string)((Query)state.state["game"]).First().Get<Text>("peekInvestigateContext");
             string cardDeck = "clue_" + deck + "Deck";
             string knownBefore = ServerDeck.GetKnownStatus(cardDeck, state.state);
+            int cardsInDeck = ServerDeck.CountCards(cardDeck, state.state);
             Row card1 = ServerDeck.Draw(cardDeck, state.state);
-            Row card2 = ServerDeck.Draw(cardDeck, state.state);
+            // With one card left there is no second card, and -1 stands for it in CLUE_PEEK.
+            Row card2 = cardsInDeck > 1 ? ServerDeck.Draw(cardDeck, state.state) : null;
             bool card1Good = (bool)card1.Get<Bool>("isClue");
-            bool card2Good = (bool)card2.Get<Bool>("isClue");
+            bool card2Good = card2 != null && (bool)card2.Get<Bool>("isClue");
 
             string result;
             if (card1Good && card2Good)
@@ -2425,7 +2427,7 @@ namespace Precinct
             }
 
             _AddForProcessingAsUserInput(state, "CLUE_PEEK\\" + result + "\\"
-                + (int)card1.Get<Number>("index") + "\\" + (int)card2.Get<Number>("index") + "\\" + context);
+                + (int)card1.Get<Number>("index") + "\\" + (card2 != null ? (int)card2.Get<Number>("index") : -1) + "\\" + context);
             if (result == "card2good")
             {
                 ServerDeck.PlaceOnTop(cardDeck, card2, state.state);
@@ -2434,7 +2436,10 @@ namespace Precinct
             else
             {
                 ServerDeck.PlaceOnTop(cardDeck, card1, state.state);
-                ServerDeck.Bury(cardDeck, card2, state.state);
+                if (card2 != null)
+                {
+                    ServerDeck.Bury(cardDeck, card2, state.state);
+                }
             }
 
             _AddForProcessing(state, "SET_PEEK_DECK\\" + deck + "\\" + context);

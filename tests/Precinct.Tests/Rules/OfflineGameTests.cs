@@ -104,6 +104,25 @@ namespace Precinct.Tests.Rules {
 		}
 
 		[Fact]
+		public void PeekAtAClueDeckWithOneCardLeftShowsThatCardAlone() {
+			// Hartley's gut feeling has player1 peek at a clue deck as the game begins.
+			var g = new OfflineGame();
+			g.Client.Init(OfflineGame.Config);
+			g.Send("CHOOSE_POLICE\\player1\\Cindy Hartley");
+			g.Send(ChoosePolice[1]);
+			g.Send(ChoosePolice[2]);
+			g.Send("BEGIN_GAME");
+			Assert.Equal("chooseInvestigationDeck", g.Phase);
+			var server = new ServerGame(new Precinct_EventProcessor(), OfflineGame.GameData, new Precinct_Init(), g.Client.GetServerCustodian());
+			server.Init(g.Client.GetSaveData(), g.Client.GetEventsData());
+			Database state = server.GetState().state;
+			while(ServerDeck.CountCards("clue_weaponDeck", state) > 1) ServerDeck.Draw("clue_weaponDeck", state);
+			server.HandleRequest("a", -1, "CHOOSE_PEEK_DECK\\weapon", new Precinct_MayI(), new Precinct_DoIt());
+			Assert.Equal(-1f, (float)state["game"].First().Get<Number>("cluePeekTwo_gutFeeling"));
+			Assert.Equal(1, ServerDeck.CountCards("clue_weaponDeck", state));
+		}
+
+		[Fact]
 		public void RefusedRequestInAFreshGameLeavesItAsItWas() {
 			var g = new OfflineGame();
 			g.Client.Init(OfflineGame.Config);
