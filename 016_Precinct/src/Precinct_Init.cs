@@ -235,9 +235,9 @@ namespace Precinct
             List<Row> cardLocations = (List<Row>)eventCard.Get<Group<Row>>("location");
             emergencyRow = cardLocations[rng.Next(cardLocations.Count)];
             if(districts.Contains(emergencyRow)) {
-              // With a single location that is already taken, the whole card is redrawn; with
-              // more, locations are rerolled until a free one comes up.
-              if(cardLocations.Count == 1) {
+              // With every location already taken, the whole card is redrawn; otherwise
+              // locations are rerolled until a free one comes up.
+              if(cardLocations.TrueForAll(districts.Contains)) {
                 redo = true;
               }
               else {
