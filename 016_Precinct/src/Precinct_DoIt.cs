@@ -2401,10 +2401,10 @@ namespace Precinct
             string context = (string)((Query)state.state["game"]).First().Get<Text>("peekInvestigateContext");
             string cardDeck = "clue_" + deck + "Deck";
             string knownBefore = ServerDeck.GetKnownStatus(cardDeck, state.state);
-            int cardsInDeck = ServerDeck.CountCards(cardDeck, state.state);
             Row card1 = ServerDeck.Draw(cardDeck, state.state);
-            // With one card left there is no second card, and -1 stands for it in CLUE_PEEK.
-            Row card2 = cardsInDeck > 1 ? ServerDeck.Draw(cardDeck, state.state) : null;
+            // With one card left, Draw finds no second card and returns null; -1 stands for it in
+            // CLUE_PEEK.
+            Row card2 = ServerDeck.Draw(cardDeck, state.state);
             bool card1Good = (bool)card1.Get<Bool>("isClue");
             bool card2Good = card2 != null && (bool)card2.Get<Bool>("isClue");
 
